@@ -1,0 +1,47 @@
+using UnityEngine;
+
+namespace FENRARA {
+
+	/// <summary>
+	/// Flags written by InputHadler and read by StatesManager each tick.
+	/// </summary>
+	[System.Serializable]
+	public class ControllerStates
+	{
+		public bool onGround;
+		public bool isShooting;
+		public bool isAiming;
+		public bool isCrouching;
+		public bool isRunning;
+		public bool isDead;
+		public bool isOnWater;
+		public bool isUnderwater;
+	}
+
+	[System.Serializable]
+	public class InputVariables
+	{
+		public float horizontal;
+		public float vertical;
+		public float moveAmount;
+		/// <summary>
+		/// Flat, normalized, camera-relative direction; zero when there is no input.
+		/// </summary>
+		public Vector3 moveDirection;
+		public Vector3 rotateDirection;
+		public Vector3 aimPosition;
+	}
+
+	[System.Serializable]
+	public class WeaponManager
+	{
+		/// <summary>
+		/// Ids are looked up through ResourcesManager.GetWeapon.
+		/// </summary>
+		public string mainWeaponId;
+		public string secondaryWeaponID;
+		public RunTimeWeapons mainWeapon;
+		public RunTimeWeapons secondaryWeapon;
+		public RunTimeWeapons curWeapon;
+	}
+}

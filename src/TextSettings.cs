@@ -1,0 +1,23 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Lets ApplyGlobalFont run in the editor; FindObjectsOfType finds only active Text objects.
+/// </summary>
+[ExecuteInEditMode]
+public class TextSettings : MonoBehaviour
+{
+
+	public Font globalFontStyle;
+	private Text[] textsInTHeScene;
+
+	public void ApplyGlobalFont() {
+		textsInTHeScene = FindObjectsOfType<Text>();
+
+		for (int i = 0; i < textsInTHeScene.Length; i++) {
+			textsInTHeScene [i].font = globalFontStyle;
+		}
+	}
+	
+}
