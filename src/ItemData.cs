@@ -17,6 +17,23 @@ public class Level_Data
     public string Instruction;
 }
 
+/// <summary>
+/// The play scene's panels and texts that LevelManager shows and hides.
+/// </summary>
+[System.Serializable]
+public class Game_Dialogues
+{
+    public GameObject Timer;
+    public Text Timer_txt;
+    public GameObject GameExit;
+    public Text InstructionText;
+    public GameObject Instruction_Panel;
+    public GameObject LevelFailed;
+    public GameObject LevelComplete;
+    public GameObject FinalComplete;
+    public GameObject LoadingScreen;
+}
+
 
 [System.Serializable]
 public class SFX_Objects

@@ -44,4 +44,29 @@ namespace FENRARA {
 		public RunTimeWeapons secondaryWeapon;
 		public RunTimeWeapons curWeapon;
 	}
+
+	/// <summary>
+	/// Movement tuning read by StatesManager: speeds in units per second, rotateSpeed as the
+	/// per-second slerp rate toward the wanted facing.
+	/// </summary>
+	[System.Serializable]
+	public class ControllerStats
+	{
+		public float moveSpeed = 4f;
+		public float runSpeed = 7f;
+		public float aimSpeed = 2f;
+		public float rotateSpeed = 8f;
+	}
+
+	/// <summary>
+	/// StatesManager's modes; only normal and swimming do anything yet.
+	/// </summary>
+	public enum CharStates
+	{
+		normal,
+		onAir,
+		cover,
+		Vaulting,
+		swimming
+	}
 }
