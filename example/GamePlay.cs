@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public static partial class Scenes
+{
+    public const int LevelCount = 4;
+
+    public static void GamePlay()
+    {
+    }
+}
