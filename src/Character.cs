@@ -724,7 +724,7 @@ public class Character : Underwater
         StartCoroutine(WaitToFinishAnimationToTransformerFromShip());
         transformTimer = 0;
         currentController = humanoidController;
-        currenctControllerType = "humanoid";
+        currenctControllerType = "Humanoid";
     }
 
     IEnumerator WaitToFinishAnimationToTransformerFromShip()
@@ -853,7 +853,7 @@ public class Character : Underwater
         StartCoroutine(WaitToFinishAnimationToTransformerFromCar());
         transformTimer = 0;
         currentController = humanoidController;
-        currenctControllerType = "humanoid";
+        currenctControllerType = "Humanoid";
     }
 
     IEnumerator WaitToFinishAnimationToTransformerFromCar()
@@ -981,7 +981,7 @@ public class Character : Underwater
         StartCoroutine(WaitToFinishAnimationToTransformerFromJet());
         transformTimer = 0;
         currentController = humanoidController;
-        currenctControllerType = "humanoid";
+        currenctControllerType = "Humanoid";
     }
 
     IEnumerator WaitToFinishAnimationToTransformerFromJet()
@@ -1104,7 +1104,7 @@ public class Character : Underwater
         StartCoroutine(WaitToFinishAnimationToTransformerFromRino());
         transformTimer = 0;
         currentController = humanoidController;
-        currenctControllerType = "humanoid";
+        currenctControllerType = "Humanoid";
     }
 
     IEnumerator WaitToFinishAnimationToTransformerFromRino()
