@@ -266,6 +266,7 @@ public class BattleShip : MonoBehaviour, IKillable
                 print("Enemy Ship Killed");
 
             GetComponent<bl_MiniMapItem>().DestroyItem(false);
+                EventManager.TriggerEvent("EnemyKilled");
                 // Each enemy kill lowers the level's remaining objectives before the level is
                 // rechecked.
                 LevelManager.Instance.Objectives--;
