@@ -20,6 +20,8 @@ public static class Host
         if (prefsFile != null)
             PlayerPrefs.UseFile(prefsFile);
         Application.platform = RuntimePlatform.Android;
+        LayerMask.SetLayerName(Scenes.BodyLayer, "Body");
+        LayerMask.SetLayerName(Scenes.PlayerLayer, "Player");
         ConsoliAds ads = ConsoliAds.Instance;
         ads.moreFunURL = "https://play.example/store/apps/developer?id=studio";
         ads.rateUsURL = "https://play.example/store/apps/details?id=com.studio.robot";
