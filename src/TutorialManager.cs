@@ -96,7 +96,8 @@ public class TutorialManager : MonoBehaviour {
 
     IEnumerator CompleteT()
     {
-        yield return new WaitForSeconds(5);
+        // Real time: the result screen stops scaled time 2 seconds after the training ends.
+        yield return new WaitForSecondsRealtime(5);
         loading.SetActive(true);
         Application.LoadLevel("VehicleSelection");
     }

@@ -12,6 +12,12 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
+    public class WaitForSecondsRealtime : YieldInstruction
+    {
+        internal readonly float seconds;
+        public WaitForSecondsRealtime(float seconds) { this.seconds = seconds; }
+    }
+
     public class WaitForEndOfFrame : YieldInstruction { }
     public class WaitForFixedUpdate : YieldInstruction { }
 
@@ -28,7 +34,7 @@ namespace UnityEngine
         internal readonly string methodName;
         internal bool done;
         internal int readyFrame;
-        internal float readyTime;
+        internal float readyTime, readyRealtime;
         internal object waitingOn;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
@@ -42,7 +48,7 @@ namespace UnityEngine
         {
             get
             {
-                if (Time.frameCount < readyFrame || Time.time < readyTime)
+                if (Time.frameCount < readyFrame || Time.time < readyTime || Time.unscaledTime < readyRealtime)
                     return false;
                 if (waitingOn is Coroutine c)
                     return c.done;
@@ -73,10 +79,15 @@ namespace UnityEngine
             object y = routine.Current;
             waitingOn = y;
             readyFrame = Time.frameCount + 1;
-            readyTime = 0f;
+            readyTime = readyRealtime = 0f;
             if (y is WaitForSeconds w)
             {
                 readyTime = Time.time + w.seconds;
+                readyFrame = Time.frameCount;
+            }
+            else if (y is WaitForSecondsRealtime r)
+            {
+                readyRealtime = Time.unscaledTime + r.seconds;
                 readyFrame = Time.frameCount;
             }
             else if (y is IEnumerator nested)
