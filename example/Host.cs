@@ -68,7 +68,7 @@ public static class Host
                     break;
                 case "press": Input.SetButton(w[1], true); break;
                 case "release": Input.SetButton(w[1], false); break;
-                case "axis": Input.SetAxis(w[1], Number(w[2])); break;
+                case "axis": Input.SetAxis(string.Join(" ", w, 1, w.Length - 2), Number(w[w.Length - 1])); break;
                 case "mouse": Input.mousePosition = new Vector3(Number(w[1]), Number(w[2]), 0f); break;
                 case "wait": Engine.Run(Number(w[1]), Frame); break;
                 case "show": Console.WriteLine(Show(w[1])); return true;
