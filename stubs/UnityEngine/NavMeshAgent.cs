@@ -30,7 +30,9 @@ namespace UnityEngine.AI
             if (!hasTarget || isStopped || dt <= 0)
                 return;
             Vector3 to = target - transform.position;
-            float left = to.magnitude, step = Math.Min(speed * dt, left - stoppingDistance);
+            float left = to.magnitude;
+            // Without braking the agent keeps its speed until inside the stopping distance, so it ends a little within it.
+            float step = autoBraking ? Math.Min(speed * dt, left - stoppingDistance) : left <= stoppingDistance ? 0 : Math.Min(speed * dt, left);
             if (step <= 0)
                 return;
             Vector3 dir = to / left;
