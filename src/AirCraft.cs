@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityStandardAssets.CrossPlatformInput;
 using UnityEngine.UI;
 
-public class AirCraft : MonoBehaviour {
+public class AirCraft : MonoBehaviour, IKillable {
     public float speed = 2f;     // The speed the character will move
 
     public float pitch;
@@ -58,5 +58,9 @@ public class AirCraft : MonoBehaviour {
     public void Die()
     {
         enabled = false; 
+    }
+
+    public void Revive()
+    {
     }
 }
