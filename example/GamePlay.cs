@@ -180,10 +180,10 @@ public static partial class Scenes
         character.humanoidController = humanoid;
         character.shipController = Ship("ShipController", player, Vector3.zero, BattleShip.ShipType.Ally, false).gameObject;
         character.submarineController = Form("SubmarineController", player);
-        character.carController = Form("CarController", player);
-        character.jetController = Form("JetController", player);
-        character.rinoController = Form("RinoController", player);
-        GameObject robot = Form("RobotController", player);
+        character.carController = Car(player);
+        character.jetController = Jet(player, character.JetUI.gameObject);
+        character.rinoController = Rino(player, rig);
+        GameObject robot = Robot(player);
         character.shipController.SetActive(false);
         character.shipToHumanTransformOBJ = Animated("ShipTransformation", player).gameObject;
         character.submarineToHumanTransformOBJ = Animated("SubmarineTransformation", player).gameObject;
@@ -226,20 +226,113 @@ public static partial class Scenes
         }
         Training(levels.Levels[0], canvas);
         SeaBattle(levels.Levels[1]);
-        levels.Levels[2].isTimeBased = true;
-        levels.Levels[2].LevelTime = 120f;
-        levels.Levels[2].Instruction = "Clear the land of soldiers and stop the chase car.";
-        levels.Levels[3].Instruction = "Final battle: defeat the last enemy.";
+        LandBattle(levels.Levels[2]);
+        FinalBattle(levels.Levels[3]);
     }
 
-    static GameObject Form(string name, GameObject player)
+    /// <summary>A form's object: inactive, tagged Player, a body and a box (of this height, from the pivot up when lifted).</summary>
+    static GameObject Form(string name, GameObject player, float height = 2f, bool lifted = false)
     {
         GameObject go = Obj(name, player, false);
         go.tag = "Player";
         go.layer = BodyLayer;
         go.AddComponent<Rigidbody>();
-        go.AddComponent<BoxCollider>().size = new Vector3(2f, 2f, 4f);
+        BoxCollider box = go.AddComponent<BoxCollider>();
+        box.size = new Vector3(2f, height, 4f);
+        box.center = new Vector3(0f, lifted ? height / 2f : 0f, 0f);
         return go;
+    }
+
+    /// <summary>The walking robot: camera-relative movement with a normal and an aiming state, snapped to the ground.</summary>
+    static GameObject Robot(GameObject player)
+    {
+        GameObject go = Form("RobotController", player, 2f, true);
+        go.AddComponent<Animator>();
+        TPSController tps = go.AddComponent<TPSController>();
+        tps.groundCheckDistance = 1.5f;
+        tps.charStates = new List<CharStates>
+        {
+            new CharStates { stateId = "Normal", moveSpeed = 1f, turnSpeed = 10f, jumpPower = 5f },
+            new CharStates { stateId = "Aiming", moveSpeed = 0.5f, turnSpeed = 10f, jumpPower = 5f },
+        };
+        return go;
+    }
+
+    /// <summary>The rhino: moves by the rig, a horn trigger in front that RinoHit opens for a moment.</summary>
+    static GameObject Rino(GameObject player, CameraManager rig)
+    {
+        // The box reaches above the ground ray's start (2.5 up), so the ray does not land on the rhino's own back.
+        GameObject go = Form("RinoController", player, 3f, true);
+        go.AddComponent<Animator>();
+        SphereCollider horn = go.AddComponent<SphereCollider>();
+        horn.isTrigger = true;
+        horn.center = new Vector3(0f, 1f, 3f);
+        horn.radius = 1.5f;
+        horn.enabled = false;
+        DeerControllers deer = go.AddComponent<DeerControllers>();
+        deer.moveSpeed = 12f;
+        deer.rotateSpeed = 5f;
+        deer.camHolder = rig;
+        deer.states = new DeerStates();
+        return go;
+    }
+
+    /// <summary>The jet: no gravity, speed from the slider in the jet's UI, engine sound, a hitscan gun on Fire1.</summary>
+    static GameObject Jet(GameObject player, GameObject ui)
+    {
+        GameObject go = Form("JetController", player);
+        Rigidbody body = go.GetComponent<Rigidbody>();
+        body.useGravity = false;
+        body.drag = 1f;
+        AudioSource engine = go.AddComponent<AudioSource>();
+        engine.playOnAwake = false;
+        engine.loop = true;
+        engine.clip = new AudioClip { name = "JetEngine" };
+        AirCraft jet = go.AddComponent<AirCraft>();
+        jet.pitch = 1f;
+        jet.yaw = 30f;
+        jet.roll = 15f;
+        // Each physics step adds the slider's value to the speed; with drag 1 the jet cruises at 50 x value.
+        jet.speedSlider = Add<Slider>("SpeedSlider", ui);
+        jet.speedSlider.value = 0.2f;
+        Weapons gun = FormGun<Weapons>(go, 3f, out ParticleSystem tracer);
+        gun.power = 10f;
+        gun.fireRate = 0.2f;
+        gun.bulletLife = 1f;
+        gun.shootEffect = tracer;
+        return go;
+    }
+
+    /// <summary>The car: a hitscan gun on the Shoot button, and the bike camera following it.</summary>
+    static GameObject Car(GameObject player)
+    {
+        GameObject go = Form("CarController", player);
+        go.GetComponent<Rigidbody>().mass = 1000f;
+        Weapon gun = FormGun<Weapon>(go, 3f, out ParticleSystem tracer);
+        gun.power = 25f;
+        gun.fireRate = 0.5f;
+        gun.bulletLife = 1f;
+        gun.shootEffect = tracer;
+        // Apart from the car, as a follow camera is: a child would turn with the car and read a tilted heading.
+        MyBikeCam cam = Add<MyBikeCam>("BikeCam");
+        cam.target = go.transform;
+        cam.lineOfSightMask = 1;
+        cam.distance = 8f;
+        cam.height = 2f;
+        return go;
+    }
+
+    /// <summary>A form's gun ahead of its box, with a tracer effect.</summary>
+    static T FormGun<T>(GameObject form, float z, out ParticleSystem tracer) where T : Component
+    {
+        T gun = Add<T>("Gun", form);
+        gun.transform.localPosition = new Vector3(0f, 0f, z);
+        tracer = Add<ParticleSystem>("Tracer", gun.gameObject);
+        var main = tracer.main;
+        main.loop = false;
+        main.duration = 0.1f;
+        main.startSpeed = 100f;
+        return gun;
     }
 
     /// <summary>The humanoid: input and states, a model with a right hand and ragdoll bones, a main and a secondary gun.</summary>
@@ -292,6 +385,8 @@ public static partial class Scenes
         w.fireRate = fireRate;
         w.magazineAmmo = magazine;
         w.weaponType = id == "rifle" ? 1 : 2;
+        // The holder under the hand faces the hand's right; turned back, the barrel points ahead of the body.
+        w.startRot_atHand = new Vector3(0f, -90f, 0f);
         w.recoilSpeed = 2f;
         w.recoilY = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 0.05f), new Keyframe(1f, 0f));
         w.recoilZ = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 0.1f), new Keyframe(1f, 0f));
@@ -327,10 +422,13 @@ public static partial class Scenes
         PickUpTutorial pick = Add<PickUpTutorial>("PickUp", level);
         pick.order = 3;
         pick.explanation = "Pick up the ammo box";
-        GameObject ammo = Obj("AmmoBox", level, true, 30f, 0f, 10f);
-        ammo.AddComponent<BoxCollider>().isTrigger = true;
+        GameObject ammo = Obj("AmmoBox", level, true, 5f, 0f, 45f);
+        BoxCollider box = ammo.AddComponent<BoxCollider>();
+        box.isTrigger = true;
+        box.size = new Vector3(8f, 2f, 2f);
         ammo.AddComponent<AmmoPickup>();
-        Ship("TrainingEnemyShip", level, new Vector3(80f, 0f, 0f), BattleShip.ShipType.Enemy, true, 100f);
+        // A target ship: it turns and fires but does not sail.
+        Ship("TrainingEnemyShip", level, new Vector3(80f, 0f, 0f), BattleShip.ShipType.Enemy, true, 100f).sailSpeed = 0f;
     }
 
     /// <summary>Level 2, timed: two enemy ships and an ally ship at sea.</summary>
