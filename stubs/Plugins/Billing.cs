@@ -21,28 +21,22 @@ namespace VoxelBusters.NativePlugins
     {
         PURCHASED,
         FAILED,
-        RESTORED,
-        REFUNDED
+        RESTORED
     }
 
     public enum eBillingTransactionVerificationState
     {
         NOTCHECKED,
-        SUCCESS,
-        FAILED
+        SUCCESS
     }
 
     public class BillingProduct
     {
         public string ProductIdentifier { get; set; }
-        public string Name { get; set; }
-        public string LocalizedPrice { get; set; }
 
-        public BillingProduct(string productIdentifier, string name = null, string localizedPrice = null)
+        public BillingProduct(string productIdentifier)
         {
             ProductIdentifier = productIdentifier;
-            Name = name;
-            LocalizedPrice = localizedPrice;
         }
     }
 
@@ -51,15 +45,13 @@ namespace VoxelBusters.NativePlugins
         public string ProductIdentifier { get; private set; }
         public eBillingTransactionState TransactionState { get; private set; }
         public eBillingTransactionVerificationState VerificationState { get; private set; }
-        public string Error { get; private set; }
 
         public BillingTransaction(string productIdentifier, eBillingTransactionState state,
-            eBillingTransactionVerificationState verification, string error = null)
+            eBillingTransactionVerificationState verification)
         {
             ProductIdentifier = productIdentifier;
             TransactionState = state;
             VerificationState = verification;
-            Error = error;
         }
     }
 
@@ -99,7 +91,7 @@ namespace VoxelBusters.NativePlugins
             string id = product == null ? null : product.ProductIdentifier;
             BillingTransaction t = id != null && bought.Contains(id)
                 ? new BillingTransaction(id, eBillingTransactionState.PURCHASED, eBillingTransactionVerificationState.SUCCESS)
-                : new BillingTransaction(id, eBillingTransactionState.FAILED, eBillingTransactionVerificationState.NOTCHECKED, "not paid");
+                : new BillingTransaction(id, eBillingTransactionState.FAILED, eBillingTransactionVerificationState.NOTCHECKED);
             Debug.Log("[billing] BuyProduct " + id.GetPrintableString() + " -> " + t.TransactionState);
             DidFinishProductPurchaseEvent?.Invoke(t);
         }

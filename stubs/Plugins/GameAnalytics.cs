@@ -8,8 +8,7 @@ namespace GameAnalyticsSDK
     {
         Undefined,
         Start,
-        Complete,
-        Fail
+        Complete
     }
 
     public static class GameAnalytics

@@ -9,7 +9,7 @@ namespace UnityEngine
     public class Avatar : Object { }
 
     // Unity's numbering for the members listed; a bone is the child named as the member.
-    public enum HumanBodyBones { Hips = 0, Spine = 7, Chest = 8, Neck = 9, Head = 10, LeftHand = 17, RightHand = 18 }
+    public enum HumanBodyBones { RightHand = 18 }
 
     public struct AnimatorStateInfo
     {

@@ -5,8 +5,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
 
-    public delegate void UnityAction<T0>(T0 arg0);
-
     [System.Serializable]
     public class UnityEvent
     {
@@ -14,29 +12,12 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) { listeners.Add(call); }
         public void RemoveListener(UnityAction call) { listeners.Remove(call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
 
         // Calls a copy of the list, so a listener may add or remove listeners.
         public void Invoke()
         {
             foreach (UnityAction call in listeners.ToArray())
                 call();
-        }
-    }
-
-    [System.Serializable]
-    public class UnityEvent<T0>
-    {
-        List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-
-        public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
-
-        public void Invoke(T0 arg0)
-        {
-            foreach (UnityAction<T0> call in listeners.ToArray())
-                call(arg0);
         }
     }
 }

@@ -22,7 +22,7 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f, pitch = 1f;
+        public float pitch = 1f;
         public bool loop, playOnAwake = true;
         bool playing;
         float startTime;
@@ -53,8 +53,6 @@ namespace UnityEngine
                 Debug.Log("[audio] " + name + " plays " + clip.name);
         }
 
-        public void Stop() { playing = false; }
-
         void OnEnable()
         {
             if (playOnAwake && clip != null)
@@ -82,12 +80,11 @@ namespace UnityEngine
 
             internal MainModule(ParticleSystem system) { this.system = system; }
 
-            public float duration { get { return system.duration; } set { system.duration = value; } }
-            public bool loop { get { return system.loop; } set { system.loop = value; } }
+            public float duration { set { system.duration = value; } }
+            public bool loop { set { system.loop = value; } }
             public MinMaxCurve startSpeed { get { return system.startSpeed; } set { system.startSpeed = value; } }
-            public float startSpeedMultiplier { get { return system.startSpeed.constant; } set { system.startSpeed.constant = value; } }
-            public MinMaxCurve startLifetime { get { return system.startLifetime; } set { system.startLifetime = value; } }
-            public float startLifetimeMultiplier { get { return system.startLifetime.constant; } set { system.startLifetime.constant = value; } }
+            public MinMaxCurve startLifetime { get { return system.startLifetime; } }
+            public float startLifetimeMultiplier { set { system.startLifetime.constant = value; } }
         }
 
         float duration = 5f;
@@ -131,12 +128,6 @@ namespace UnityEngine
                 }
                 return own;
             }
-            set
-            {
-                sharedMaterial = own = value;
-                if (value != null)
-                    value.owner = this;
-            }
         }
     }
 
@@ -146,15 +137,7 @@ namespace UnityEngine
     {
         Vector3[] positions = new Vector3[2];
 
-        public int positionCount
-        {
-            get { return positions.Length; }
-            set { System.Array.Resize(ref positions, System.Math.Max(value, 0)); }
-        }
-
         public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-
-        public Vector3 GetPosition(int index) { return positions[index]; }
     }
 
     public class Material : Object
@@ -162,7 +145,6 @@ namespace UnityEngine
         internal Renderer owner;
         Dictionary<string, float> floats = new Dictionary<string, float>();
         Dictionary<string, Vector4> vectors = new Dictionary<string, Vector4>();
-        Dictionary<string, Color> colors = new Dictionary<string, Color>();
 
         public Material() { }
 
@@ -171,50 +153,28 @@ namespace UnityEngine
             name = source.name;
             floats = new Dictionary<string, float>(source.floats);
             vectors = new Dictionary<string, Vector4>(source.vectors);
-            colors = new Dictionary<string, Color>(source.colors);
         }
-
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 
         public void SetFloat(string name, float value) { floats[name] = value; }
         public float GetFloat(string name) { return floats.TryGetValue(name, out float v) ? v : 0f; }
         public void SetVector(string name, Vector4 value) { vectors[name] = value; }
         public Vector4 GetVector(string name) { return vectors.TryGetValue(name, out Vector4 v) ? v : Vector4.zero; }
-        public void SetColor(string name, Color value) { colors[name] = value; }
-        public Color GetColor(string name) { return colors.TryGetValue(name, out Color v) ? v : Color.white; }
     }
 
-    public enum LightType { Spot, Directional, Point, Area }
+    public enum LightType { Spot, Point }
 
     public class Light : Behaviour
     {
         public LightType type = LightType.Point;
-        public float spotAngle = 30f, range = 10f, intensity = 1f;
+        public float spotAngle = 30f, range = 10f;
         public Color color = Color.white;
     }
 
     public class Mesh : Object
     {
         public Vector3[] vertices = new Vector3[0];
-        public Vector3[] normals = new Vector3[0];
         public Color[] colors = new Color[0];
         public int[] triangles = new int[0];
-
-        // Each vertex gets the normalized sum of the normals of the triangles that use it.
-        public void RecalculateNormals()
-        {
-            normals = new Vector3[vertices.Length];
-            for (int i = 0; i + 2 < triangles.Length; i += 3)
-            {
-                int a = triangles[i], b = triangles[i + 1], c = triangles[i + 2];
-                Vector3 n = Vector3.Cross(vertices[b] - vertices[a], vertices[c] - vertices[a]).normalized;
-                normals[a] += n;
-                normals[b] += n;
-                normals[c] += n;
-            }
-            for (int i = 0; i < normals.Length; i++)
-                normals[i] = normals[i].normalized;
-        }
     }
 
     public class MeshFilter : Component
@@ -256,13 +216,6 @@ namespace UnityEngine
 
         public int length { get { return keyframes.Length; } }
 
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value) { return Linear(timeStart, value, timeEnd, value); }
-
         // Piecewise linear between keys, held at the first and last key's values outside them.
         public float Evaluate(float time)
         {
@@ -287,6 +240,5 @@ namespace UnityEngine
 
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawSphere(Vector3 center, float radius) { }
     }
 }

@@ -9,8 +9,8 @@ namespace UnityEngine
     [Flags]
     public enum RigidbodyConstraints
     {
-        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezePosition = 14,
-        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112, FreezeAll = 126
+        FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8,
+        FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezeRotation = 112
     }
 
     public struct LayerMask
@@ -19,7 +19,7 @@ namespace UnityEngine
             "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "", "" };
 
         int mask;
-        public int value { get { return mask; } set { mask = value; } }
+        public int value => mask;
 
         public static implicit operator int(LayerMask m) { return m.mask; }
         public static implicit operator LayerMask(int v) { return new LayerMask { mask = v }; }
@@ -27,7 +27,6 @@ namespace UnityEngine
         // The host declares the project's own layers.
         public static void SetLayerName(int layer, string name) { names[layer] = name ?? ""; }
         public static int NameToLayer(string name) { return string.IsNullOrEmpty(name) ? -1 : Array.IndexOf(names, name); }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? names[layer] : ""; }
 
         public static int GetMask(params string[] layerNames)
         {
@@ -57,7 +56,6 @@ namespace UnityEngine
         public bool isTrigger;
 
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
-        public Bounds bounds { get { Shape s = GetShape(); return new Bounds(s.c, s.e * 2); } }
 
         internal virtual Shape GetShape() { return Box(Vector3.zero, Vector3.zero); }
 
@@ -118,8 +116,8 @@ namespace UnityEngine
         // Forces wait for the next step, as in the engine: accelerations and velocity changes.
         Vector3 accel, deltaV;
 
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
+        public Vector3 position => transform.position;
+        public Quaternion rotation { set { transform.rotation = value; } }
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
@@ -129,7 +127,6 @@ namespace UnityEngine
             else deltaV += force;
         }
 
-        public void MovePosition(Vector3 p) { transform.position = p; }
         public void MoveRotation(Quaternion q) { transform.rotation = q; }
 
         internal void Integrate(float dt)
@@ -162,26 +159,20 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; set; }
         public Transform transform => collider != null ? collider.transform : null;
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
     }
 
     public struct ContactPoint
     {
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
     }
 
     public class Collision
     {
         public Collider collider { get; set; }
-        public Rigidbody rigidbody { get; set; }
-        public Vector3 relativeVelocity { get; set; }
         public ContactPoint[] contacts { get; set; }
-        public GameObject gameObject => collider.gameObject;
         public Transform transform => collider.transform;
     }
 
@@ -229,11 +220,11 @@ namespace UnityEngine
             bool found = false;
             foreach (Collider c in Live(layerMask))
             {
-                if (RayShape(origin, d, c.GetShape(), out float t, out Vector3 n) && t <= best)
+                if (RayShape(origin, d, c.GetShape(), out float t) && t <= best)
                 {
                     best = t;
                     found = true;
-                    hitInfo = new RaycastHit { point = origin + d * t, normal = n, distance = t, collider = c };
+                    hitInfo = new RaycastHit { point = origin + d * t, distance = t, collider = c };
                 }
             }
             return found;
@@ -288,7 +279,7 @@ namespace UnityEngine
                     if (lo.x > hi2.x + m || lo2.x > hi.x + m || lo.y > hi2.y + m || lo2.y > hi.y + m
                         || lo.z > hi2.z + m || lo2.z > hi.z + m)
                         continue;
-                    if (Penetration(shapes[i], shapes[j], out Vector3 n, out Vector3 p) <= -ContactOffset)
+                    if (Penetration(shapes[i], shapes[j], out _, out Vector3 p) <= -ContactOffset)
                         continue;
                     now.Add((a, b));
                     if (!trigger)
@@ -302,9 +293,8 @@ namespace UnityEngine
                     }
                     else
                     {
-                        Vector3 va = ra != null ? ra.velocity : Vector3.zero, vb = rb != null ? rb.velocity : Vector3.zero;
-                        events.Add((a, "OnCollisionEnter", Hit(b, rb, vb - va, p, n)));
-                        events.Add((b, "OnCollisionEnter", Hit(a, ra, va - vb, p, -n)));
+                        events.Add((a, "OnCollisionEnter", Hit(b, p)));
+                        events.Add((b, "OnCollisionEnter", Hit(a, p)));
                     }
                 }
             }
@@ -351,13 +341,9 @@ namespace UnityEngine
                 r.velocity -= n * into;
         }
 
-        static Collision Hit(Collider other, Rigidbody body, Vector3 rel, Vector3 p, Vector3 n)
+        static Collision Hit(Collider other, Vector3 p)
         {
-            return new Collision
-            {
-                collider = other, rigidbody = body, relativeVelocity = rel,
-                contacts = new[] { new ContactPoint { point = p, normal = n } }
-            };
+            return new Collision { collider = other, contacts = new[] { new ContactPoint { point = p } } };
         }
 
         // To the collider's object and to its body's object when that is another one.
@@ -408,9 +394,8 @@ namespace UnityEngine
         }
 
         // Entry distance along a unit direction; no hit when the origin is inside the shape.
-        static bool RayShape(Vector3 o, Vector3 d, Shape s, out float t, out Vector3 n)
+        static bool RayShape(Vector3 o, Vector3 d, Shape s, out float t)
         {
-            n = Vector3.zero;
             t = 0;
             if (s.sphere)
             {
@@ -419,7 +404,6 @@ namespace UnityEngine
                 if (c <= 0 || b > 0 || disc < 0)
                     return false;
                 t = -b - MathF.Sqrt(disc);
-                n = (o + d * t - s.c).normalized;
                 return true;
             }
             float near = float.NegativeInfinity, far = float.PositiveInfinity;
@@ -444,7 +428,6 @@ namespace UnityEngine
             if (axis < 0 || near < 0 || near > far)
                 return false;
             t = near;
-            n[axis] = d[axis] > 0 ? -1 : 1;
             return true;
         }
     }
