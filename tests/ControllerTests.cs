@@ -15,15 +15,9 @@ public class ControllerTests
 
     static Character Play()
     {
-        Host.Setup();
-        GameManager gm = GameManager.Instance;
-        gm.CurrentLevel = gm.SessionStatus = 1;
-        gm.gameover = false;
-        gm.GameStatus = null;
-        Host.Start("GamePlay");
+        LevelTests.Play(1);
         Engine.Find("Levels/Level1/TrainingEnemyShip").SetActive(false);
-        Engine.Run(6.1f);
-        LevelManager.Instance.HideInstruction();
+        LevelTests.SkipIntro();
         return Character.Instance;
     }
 

@@ -22,15 +22,8 @@ public class EnemyTests : IDisposable
     /// <summary>The play scene at this level, past its 6 s cutscene, with the instruction hidden.</summary>
     static void Play(int level)
     {
-        GameManager gm = GameManager.Instance;
-        gm.CurrentLevel = level;
-        gm.SessionStatus = 1;
-        gm.gameover = false;
-        gm.GameStatus = null;
-        Host.Setup();
-        Host.Start("GamePlay");
-        Engine.Run(6.1f);
-        LevelManager.Instance.HideInstruction();
+        LevelTests.Play(level);
+        LevelTests.SkipIntro();
     }
 
     static GameObject Find(string name) { return Engine.Find("Levels/Level" + GameManager.Instance.CurrentLevel + "/" + name); }

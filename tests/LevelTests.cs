@@ -5,7 +5,7 @@ using Xunit;
 public class LevelTests
 {
     /// <summary>Plays the GamePlay scene at a level, as LevelSelect's Play does.</summary>
-    public static LevelManager Play(int level, int saved = 1)
+    internal static LevelManager Play(int level, int saved = 1)
     {
         Host.Setup();
         Preferences.Instance.Level = saved;
@@ -18,7 +18,7 @@ public class LevelTests
     }
 
     /// <summary>Past the cutscene and the instruction panel.</summary>
-    public static void SkipIntro()
+    internal static void SkipIntro()
     {
         Engine.Run(6.1f);
         LevelManager.Instance.HideInstruction();
