@@ -39,15 +39,6 @@ public class SoundManager : MonoBehaviour
         }
     }
 
-    #region BuiltIn Methods
-
-    void Awake()
-    {
-        audioSource = GetComponent<AudioSource>();
-    }
-
-    #endregion
-
     #region Core Methods
 
     /// <summary>
@@ -58,7 +49,7 @@ public class SoundManager : MonoBehaviour
         if (clip == null)
             return;
 
-        // Another script's Awake may call this before our own Awake has run.
+        // Found at first use: another script's Awake may play a sound before this one wakes.
         if (audioSource == null)
             audioSource = GetComponent<AudioSource>();
 
