@@ -213,7 +213,8 @@ namespace UnityEngine
                     Send(b, message, arg);
         }
 
-        static void StartPending()
+        /// <summary>Sends Start to the woken behaviours that have not had it; a host calls it before input arrives.</summary>
+        public static void StartPending()
         {
             foreach (Behaviour b in Live())
                 if (!b.started && b.awoken && !b.destroyed && b.enabled && b.gameObject.activeInHierarchy)

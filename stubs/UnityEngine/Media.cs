@@ -159,7 +159,15 @@ namespace UnityEngine
         public float GetFloat(string name) { return floats.TryGetValue(name, out float v) ? v : 0f; }
         public void SetVector(string name, Vector4 value) { vectors[name] = value; }
         public Vector4 GetVector(string name) { return vectors.TryGetValue(name, out Vector4 v) ? v : Vector4.zero; }
+
+        // The names of the values set on it, for hosts that print them.
+        public string[] GetPropertyNames(MaterialPropertyType type)
+        {
+            return new List<string>(type == MaterialPropertyType.Float ? floats.Keys : vectors.Keys).ToArray();
+        }
     }
+
+    public enum MaterialPropertyType { Float, Vector }
 
     public enum LightType { Spot, Point }
 

@@ -1,5 +1,7 @@
 // Stand-in for the Unity engine's UI (UnityEngine.UI) as plain state: texts, images, sliders, buttons, canvas
-// groups (CanvasGroup is in UnityEngine). Nothing is drawn; hosts and tests read the values.
+// groups (CanvasGroup is in UnityEngine). Nothing is drawn; hosts and tests read the values and press the buttons.
+using UnityEngine.Events;
+
 namespace UnityEngine.UI
 {
     public class Graphic : Behaviour
@@ -23,7 +25,11 @@ namespace UnityEngine.UI
         public bool interactable = true;
     }
 
-    public class Button : Selectable { }
+    public class Button : Selectable
+    {
+        // The scene wires it; the host invokes it when the button is pressed.
+        public UnityEvent onClick = new UnityEvent();
+    }
 
     public class Slider : Selectable
     {
