@@ -130,11 +130,20 @@ public static partial class Scenes
         ui.Timer = Obj("Timer", canvas);
         ui.Timer_txt = Label("TimerText", "", ui.Timer);
         ui.GameExit = Obj("GameExit", canvas, false);
+        ButtonTo("YesButton", ui.GameExit, levels.MainMenu);
+        ButtonTo("NoButton", ui.GameExit, () => ui.GameExit.SetActive(false));
         ui.Instruction_Panel = Obj("InstructionPanel", canvas, false);
         ui.InstructionText = Label("InstructionText", "", ui.Instruction_Panel);
+        ButtonTo("CloseButton", ui.Instruction_Panel, levels.HideInstruction);
         ui.LevelFailed = Obj("LevelFailed", canvas, false);
         ui.LevelComplete = Obj("LevelComplete", canvas, false);
+        ButtonTo("NextButton", ui.LevelComplete, levels.NextLevel);
         ui.FinalComplete = Obj("FinalComplete", canvas, false);
+        foreach (GameObject result in new[] { ui.LevelFailed, ui.LevelComplete, ui.FinalComplete })
+        {
+            ButtonTo("RetryButton", result, levels.RetryLevel);
+            ButtonTo("MenuButton", result, levels.MainMenu);
+        }
         ui.LoadingScreen = Obj("LoadingScreen", canvas, false);
         levels.Game_Elements = ui;
         GameObject sfx = Obj("SFX");
@@ -165,10 +174,13 @@ public static partial class Scenes
         character.carUI = Group("CarUI", canvas, false);
         character.JetUI = Group("JetUI", canvas, false);
         character.RinoUI = Group("RinoUI", canvas, false);
-        character.transformToSubBTN = Obj("ToSubmarineButton", canvas, false);
-        character.transformToShipBTN = Obj("ToShipButton", canvas, false);
-        character.transformToShipBTN2 = Obj("ToShipButton2", character.shipUI.gameObject);
-        character.BombBTN = Obj("BombButton", character.humanoidUI.gameObject);
+        character.transformToSubBTN = ButtonTo("ToSubmarineButton", canvas, character.ChangeToSubmarineFromTransformer).gameObject;
+        character.transformToSubBTN.SetActive(false);
+        character.transformToShipBTN = ButtonTo("ToShipButton", canvas, character.ChangeToShipFromTransformer).gameObject;
+        character.transformToShipBTN.SetActive(false);
+        // The ship's own button in its UI turns it back.
+        character.transformToShipBTN2 = ButtonTo("ToShipButton2", character.shipUI.gameObject, character.ChangeToTransformerFromShip).gameObject;
+        character.BombBTN = ButtonTo("BombButton", character.humanoidUI.gameObject, character.JumpAttack).gameObject;
         character.crossHiar = Obj("Crosshair", canvas).transform;
         character.healthSlider = Add<Slider>("HealthSlider", canvas);
         character.healthSlider.maxValue = 100f;

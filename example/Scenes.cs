@@ -1,6 +1,7 @@
 // The scenes as the engine would load them from their files, built in code: each holds what its scripts look up.
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 public static partial class Scenes
@@ -30,6 +31,14 @@ public static partial class Scenes
         return t;
     }
 
+    /// <summary>A button whose onClick calls the action, as the scene file wires it.</summary>
+    public static Button ButtonTo(string name, GameObject parent, UnityAction onClick)
+    {
+        Button button = Add<Button>(name, parent);
+        button.onClick.AddListener(onClick);
+        return button;
+    }
+
     public static Camera MainCamera(GameObject parent = null, float z = -10f)
     {
         Camera cam = Add<Camera>("Main Camera", parent);
@@ -51,13 +60,20 @@ public static partial class Scenes
         GameObject canvas = Obj("Canvas");
         ExitDialog exit = Add<ExitDialog>("ExitDialog", canvas, false);
         exit._adsImage = Add<Image>("AdImage", exit.gameObject);
+        exit._adsImage.gameObject.AddComponent<Button>().onClick.AddListener(exit.OnAdsButtonClick);
         exit.adsArray = new[]
         {
             new Ads { _image = Sprite("PromoRacing"), _url = "https://play.example/store/apps/details?id=com.studio.racing", BundleId = "com.studio.racing" },
             new Ads { _image = Sprite("PromoPuzzle"), _url = "https://play.example/store/apps/details?id=com.studio.puzzle", BundleId = "com.studio.puzzle" },
         };
-        Add<MainMenu>("MainMenu", canvas).ExitDialog = exit.gameObject;
-        Add<RatingDialog>("RatingDialog", canvas).RateUsDilog = Obj("RateUsPrompt", canvas);
+        MainMenu menu = Add<MainMenu>("MainMenu", canvas);
+        menu.ExitDialog = exit.gameObject;
+        ButtonTo("YesButton", exit.gameObject, menu.Exit);
+        ButtonTo("NoButton", exit.gameObject, () => exit.gameObject.SetActive(false));
+        RatingDialog rating = Add<RatingDialog>("RatingDialog", canvas);
+        rating.RateUsDilog = Obj("RateUsPrompt", canvas);
+        foreach (string answer in new[] { "yes", "no", "later" })
+            ButtonTo(answer, rating.RateUsDilog, () => rating.eventHandler(answer));
         Add<PurchaseController>("PurchaseController").PurchaseId = new[] { RemoveAdsId, CoinsId };
         Add<ReportAnalytics>("ReportAnalytics");
         Add<TextSettings>("TextSettings").globalFontStyle = new Font { name = "RobotFont" };
@@ -84,7 +100,7 @@ public static partial class Scenes
         }
         garage.prices = new[] { 0, 300, 800 };
         garage.lockImage = Obj("LockImage", canvas);
-        garage.buyButton = Add<Button>("BuyButton", canvas).gameObject;
+        garage.buyButton = ButtonTo("BuyButton", canvas, garage.BuyButton).gameObject;
         garage.totalEarning = Label("CoinsText", "0", canvas);
         garage.price = Label("PriceText", "", canvas);
         garage.cameraOffset = new Vector3(0f, 3f, 0f);
@@ -101,6 +117,9 @@ public static partial class Scenes
         select.FillBar = Add<Slider>("FillBar", select.Load_Screen);
         select.LevelButtons = new List<Button>();
         for (int i = 1; i <= LevelCount; i++)
-            select.LevelButtons.Add(Add<Button>("Level" + i, canvas));
+        {
+            int level = i;
+            select.LevelButtons.Add(ButtonTo("Level" + i, canvas, () => select.PlayLevel(level)));
+        }
     }
 }
