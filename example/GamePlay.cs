@@ -155,15 +155,21 @@ public static partial class Scenes
             LevelFailedSFX = new AudioClip { name = "LevelFailed" },
             CoundDownSFX = Sound("CountDown", sfx, "CountDown").gameObject,
         };
+        // The music and the countdown play, looping, whenever they are switched on.
+        foreach (GameObject music in new[] { levels.SFX_Elements.Background_SFX, levels.SFX_Elements.CoundDownSFX })
+        {
+            AudioSource source = music.GetComponent<AudioSource>();
+            source.playOnAwake = source.loop = true;
+        }
         levels.SFX_Elements.CoundDownSFX.SetActive(false);
-        levels.SFX_Elements.Background_SFX.GetComponent<AudioSource>().playOnAwake = true;
 
         // The player: Character with Health, and one controller object for each form.
         GameObject player = Obj("Player");
         Character character = player.AddComponent<Character>();
         character.GetComponent<Health>().StartingHealth = 100f;
         character.Cam = rig;
-        character.waterHeight = 4f;
+        // A little above the swimmer's water line (StatesManager.underWaterValue, 4), so a swimmer counts as in the water.
+        character.waterHeight = 4.5f;
         character.waterDetectDistance = 20f;
         character.deathUIPack = Group("DeathUIPack", canvas, true);
         character.humanoidUI = Group("HumanoidUI", canvas, true);
@@ -192,6 +198,8 @@ public static partial class Scenes
         character.humanoidController = humanoid;
         character.shipController = Ship("ShipController", player, Vector3.zero, BattleShip.ShipType.Ally, false).gameObject;
         character.submarineController = Form("SubmarineController", player);
+        // Nothing moves the submarine: it stays where it dived.
+        character.submarineController.GetComponent<Rigidbody>().useGravity = false;
         character.carController = Car(player);
         character.jetController = Jet(player, character.JetUI.gameObject);
         character.rinoController = Rino(player, rig);
