@@ -65,7 +65,9 @@ public static partial class Scenes
         ship.steerThreshold = 0.5f;
         go.AddComponent<AudioSource>().clip = new AudioClip { name = "ShipEngine" };
         Missile ball = Prefab<Missile>("CannonBall");
+        // The trigger meets hulls for Missile; the solid sphere brings the ball to rest where it lands.
         ball.gameObject.AddComponent<SphereCollider>().isTrigger = true;
+        ball.gameObject.AddComponent<SphereCollider>();
         Rigidbody ballBody = ball.gameObject.AddComponent<Rigidbody>();
         ParticleSystem flash = Prefab<ParticleSystem>("MuzzleFlash");
         for (int side = -1; side <= 1; side += 2)
@@ -88,7 +90,7 @@ public static partial class Scenes
 
     public static void GamePlay()
     {
-        // The world: land whose top is at 5, a pier into the sea, and the sea (Water layer) from x = 0 on.
+        // The world: land whose top is at 5, a pier into the sea, and the sea (Water layer, its surface solid at 0) from x = 0 on.
         BoxCollider ground = Add<BoxCollider>("Ground");
         ground.transform.localPosition = new Vector3(-100f, 2.5f, 0f);
         ground.size = new Vector3(200f, 5f, 400f);
@@ -97,7 +99,6 @@ public static partial class Scenes
         pier.size = new Vector3(40f, 1f, 40f);
         BoxCollider water = Add<BoxCollider>("Water");
         water.gameObject.layer = 4;
-        water.isTrigger = true;
         water.transform.localPosition = new Vector3(1000f, -0.5f, 0f);
         water.size = new Vector3(2000f, 1f, 2000f);
 

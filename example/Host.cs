@@ -22,6 +22,8 @@ public static class Host
         Application.platform = RuntimePlatform.Android;
         LayerMask.SetLayerName(Scenes.BodyLayer, "Body");
         LayerMask.SetLayerName(Scenes.PlayerLayer, "Player");
+        // The layer collision matrix: bodies float or swim in the sea by script; what else falls on it stops there.
+        Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Water"), Scenes.BodyLayer);
         ConsoliAds ads = ConsoliAds.Instance;
         ads.moreFunURL = "https://play.example/store/apps/developer?id=studio";
         ads.rateUsURL = "https://play.example/store/apps/details?id=com.studio.robot";

@@ -263,7 +263,7 @@ public class ControllerTests
     }
 
     [Fact]
-    public void CannonBallFlies10AboveTheMuzzleAndComesDownAtTheWaterPoint()
+    public void CannonBallFlies10AboveTheMuzzleAndComesToRestAtTheWaterPoint()
     {
         Play();
         GameObject ship = Become("ChangeToShipFromTransformer", "ShipController");
@@ -275,16 +275,14 @@ public class ControllerTests
         cannon.Fire(point);
         Rigidbody ball = Object.FindObjectOfType<Missile>().GetComponent<Rigidbody>();
         float launch = ball.position.y, peak = launch;
-        Vector3 last = ball.position;
-        while (ball.position.y > 0f || ball.velocity.y > 0f)
+        for (float t = 0f; t < 5f; t += Host.Frame)
         {
-            last = ball.position;
             Engine.Step(Host.Frame);
             peak = Mathf.Max(peak, ball.position.y);
         }
         Assert.Equal(launch + 10f, peak, 0);
-        Vector3 landing = Vector3.Lerp(last, ball.position, last.y / (last.y - ball.position.y));
-        Assert.True(Vector3.Distance(landing, point) < 1f, landing.ToString());
+        Assert.Equal(Vector3.zero, ball.velocity);
+        Assert.True(Vector3.Distance(ball.position, point + Vector3.up * 0.5f) < 2.5f, ball.position.ToString());
     }
 
     [Fact]

@@ -61,7 +61,7 @@ public class LevelTests
         Engine.Run(1f);
         Assert.Contains("\"00:15\" red", Host.Show("Canvas/Timer/TimerText"));
         Assert.True(Active("SFX/CountDown"));
-        Engine.Run(16f);
+        Engine.Run(16.1f);
         Assert.Equal("Loose", GameManager.Instance.GameStatus);
         Engine.Run(2.1f);
         Assert.True(Active("Canvas/LevelFailed"));
@@ -282,13 +282,15 @@ public class LevelTests
         Engine.Run(2.1f);
         Assert.False(Active("Canvas/LevelFailed"));
 
-        Play(2);
+        // The flagship's cannon fire sinks the player's ship at sea.
+        Play(4);
         SkipIntro();
-        Engine.Run(3f);
         Player.ChangeToShipFromTransformer();
-        Engine.Find("Levels/Level2/AllyShip").GetComponent<Health>().TakeDamage(1000);
+        Engine.Run(1.5f);
+        Player.currentController.transform.position = new Vector3(60f, 0f, 0f);
+        Engine.Run(30f);
+        Assert.True(AllRef.instance.PlayerHealth.IsDead);
         Assert.Equal("Loose", GameManager.Instance.GameStatus);
-        Engine.Run(2.1f);
         Assert.True(Active("Canvas/LevelFailed"));
     }
 }

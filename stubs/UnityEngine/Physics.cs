@@ -186,11 +186,24 @@ namespace UnityEngine
         // Collider pairs that overlapped at the last step.
         static HashSet<(Collider, Collider)> overlaps = new HashSet<(Collider, Collider)>();
 
-        // For the host's fresh start: the default gravity, no overlaps remembered.
+        // Layer pairs that neither collide nor trigger: the project's layer collision matrix.
+        static HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
+
+        // For the host's fresh start: the default gravity, no overlaps remembered, every layer meets every layer.
         internal static void Reset()
         {
             gravity = new Vector3(0, -9.81f, 0);
             overlaps.Clear();
+            ignoredLayers.Clear();
+        }
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            var pair = (Math.Min(layer1, layer2), Math.Max(layer1, layer2));
+            if (ignore)
+                ignoredLayers.Add(pair);
+            else
+                ignoredLayers.Remove(pair);
         }
 
         static List<Collider> Live(int layerMask)
@@ -270,6 +283,9 @@ namespace UnityEngine
                     if (ReferenceEquals(ra, rb))
                         continue;
                     Collider a = cols[i], b = cols[j];
+                    int la = a.gameObject.layer, lb = b.gameObject.layer;
+                    if (ignoredLayers.Contains((Math.Min(la, lb), Math.Max(la, lb))))
+                        continue;
                     bool trigger = a.isTrigger || b.isTrigger;
                     // Collisions need a moving body; triggers any body.
                     if (!trigger && !moving[i] && !moving[j])
@@ -337,8 +353,14 @@ namespace UnityEngine
                 return;
             r.transform.position += n * depth;
             float into = Vector3.Dot(r.velocity, n);
-            if (into < 0)
-                r.velocity -= n * into;
+            if (into >= 0)
+                return;
+            r.velocity -= n * into;
+            // Friction of the engine's default material (0.6): the sliding slows by 0.6 of the speed stopped.
+            Vector3 slide = r.velocity - n * Vector3.Dot(r.velocity, n);
+            float speed = slide.magnitude;
+            if (speed > 0)
+                r.velocity -= slide * Math.Min(1f, 0.6f * -into / speed);
         }
 
         static Collision Hit(Collider other, Vector3 p)
