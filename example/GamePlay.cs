@@ -443,13 +443,16 @@ public static partial class Scenes
         PickUpTutorial pick = Add<PickUpTutorial>("PickUp", level);
         pick.order = 3;
         pick.explanation = "Pick up the ammo box";
-        GameObject ammo = Obj("AmmoBox", level, true, 5f, 0f, 45f);
+        GameObject ammo = Obj("AmmoBox", level, true, 5f, 0f, 36f);
         BoxCollider box = ammo.AddComponent<BoxCollider>();
         box.isTrigger = true;
         box.size = new Vector3(8f, 2f, 2f);
         ammo.AddComponent<AmmoPickup>();
-        // A target ship: it turns and fires but does not sail.
-        Ship("TrainingEnemyShip", level, new Vector3(80f, 0f, 0f), BattleShip.ShipType.Enemy, true, 100f).sailSpeed = 0f;
+        // A target ship straight ahead of the swimmer off the pier, where the ship's aim falls: it turns but neither sails
+        // nor fires.
+        BattleShip target = Ship("TrainingEnemyShip", level, new Vector3(5f, 0f, 45f), BattleShip.ShipType.Enemy, true, 100f);
+        target.sailSpeed = 0f;
+        target.GetComponent<AIBattleShip>().firingRange = 0f;
     }
 
     /// <summary>Level 2, timed: two enemy ships and an ally ship at sea.</summary>
