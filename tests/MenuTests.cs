@@ -88,7 +88,7 @@ public class MenuTests : IDisposable
         }
         Assert.Equal(exit.adsArray.Length, seen.Count);
         Ads shown = exit.adsArray.Single(a => a._image == exit._adsImage.sprite);
-        Click("Canvas/ExitDialog", "OnAdsButtonClick");
+        Host.Execute("click Canvas/ExitDialog/AdImage");
         Assert.True(Logged("[Application] OpenURL " + shown._url));
         Assert.True(Logged("[ads] LogScreen " + shown.BundleId));
     }
@@ -148,7 +148,7 @@ public class MenuTests : IDisposable
         foreach (string answer in new[] { "yes", "no", "later" })
         {
             prompt.SetActive(true);
-            Click("Canvas/RatingDialog", "eventHandler " + answer);
+            Host.Execute("click Canvas/RateUsPrompt/" + answer);
             Assert.False(prompt.activeSelf);
         }
         Assert.True(Logged("[Application] OpenURL " + Ads.rateUsURL));
@@ -228,7 +228,7 @@ public class MenuTests : IDisposable
         Preferences.Instance.Coins = 500;
         Host.Start("VehicleSelection");
         Click("BusSelection", "RightFun");
-        Click("BusSelection", "BuyButton");
+        Host.Execute("click Canvas/BuyButton");
         Assert.Equal(200, Preferences.Instance.Coins);
         Assert.Equal(1, PlayerPrefs.GetInt("Vehicle2"));
         Assert.Equal("Owned", Find("Canvas/PriceText").GetComponent<Text>().text);
@@ -278,12 +278,13 @@ public class MenuTests : IDisposable
         Host.Start("LevelSelection");
         Click("Canvas/LevelSelect", "GameQuit");
         Assert.True(Application.quitRequested);
+        Preferences.Instance.Level = 2;
+        Host.Start("LevelSelection");
         Slider bar = Find("Canvas/LoadScreen/FillBar").GetComponent<Slider>();
-        Find("Canvas/LevelSelect").GetComponent<LevelSelect>().PlayLevel(2);
+        Host.Execute("click Canvas/Level2");
         Assert.True(Find("Canvas/LoadScreen").activeSelf);
         Assert.Equal(2, GameManager.Instance.CurrentLevel);
         Assert.Equal(1, GameManager.Instance.SessionStatus);
-        Engine.Step(Host.Frame);
         Assert.Equal("LevelSelection", Engine.ActiveSceneName);
         Engine.Step(Host.Frame);
         Assert.Equal(1f, bar.value);
@@ -300,6 +301,11 @@ public class MenuTests : IDisposable
         Host.Start("LevelSelection");
         for (int i = 1; i <= Scenes.LevelCount; i++)
             Assert.Equal(i <= open, Find("Canvas/Level" + i).GetComponent<Button>().interactable);
+        Host.Execute("click Canvas/Level" + (open + 1));
+        Assert.False(Find("Canvas/LoadScreen").activeSelf);
+        Host.Execute("click Canvas/Level" + open);
+        Assert.Equal(open, GameManager.Instance.CurrentLevel);
+        Assert.True(Find("Canvas/LoadScreen").activeSelf);
     }
 
     [Theory]
