@@ -60,7 +60,7 @@ public class LevelTests
         manager.LevelTime = 16f;
         Engine.Run(1f);
         Assert.Contains("\"00:15\" red", Host.Show("Canvas/Timer/TimerText"));
-        Assert.True(Active("SFX/CountDown"));
+        Assert.Contains("playing CountDown", Host.Show("SFX/CountDown"));
         Engine.Run(16.1f);
         Assert.Equal("Loose", GameManager.Instance.GameStatus);
         Engine.Run(2.1f);
