@@ -181,10 +181,8 @@ public static partial class Scenes
         character.carUI = Group("CarUI", canvas, false);
         character.JetUI = Group("JetUI", canvas, false);
         character.RinoUI = Group("RinoUI", canvas, false);
-        character.transformToSubBTN = ButtonTo("ToSubmarineButton", canvas, character.ChangeToSubmarineFromTransformer).gameObject;
-        character.transformToSubBTN.SetActive(false);
-        character.transformToShipBTN = ButtonTo("ToShipButton", canvas, character.ChangeToShipFromTransformer).gameObject;
-        character.transformToShipBTN.SetActive(false);
+        character.transformToSubBTN = ButtonTo("ToSubmarineButton", canvas, character.ChangeToSubmarineFromTransformer, false).gameObject;
+        character.transformToShipBTN = ButtonTo("ToShipButton", canvas, character.ChangeToShipFromTransformer, false).gameObject;
         // The ship's own button in its UI turns it back.
         character.transformToShipBTN2 = ButtonTo("ToShipButton2", character.shipUI.gameObject, character.ChangeToTransformerFromShip).gameObject;
         character.BombBTN = ButtonTo("BombButton", character.humanoidUI.gameObject, character.JumpAttack).gameObject;

@@ -186,7 +186,7 @@ public static class Host
             + ", audio " + (AudioListener.pause ? "paused" : "running");
     }
 
-    /// <summary>The active flag, position and UI values of an object.</summary>
+    /// <summary>The active flag, position and rotation of an object, and the values of the components it has.</summary>
     public static string Show(string path)
     {
         GameObject go = Object(path);

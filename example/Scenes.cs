@@ -32,9 +32,9 @@ public static partial class Scenes
     }
 
     /// <summary>A button whose onClick calls the action, as the scene file wires it.</summary>
-    public static Button ButtonTo(string name, GameObject parent, UnityAction onClick)
+    public static Button ButtonTo(string name, GameObject parent, UnityAction onClick, bool active = true)
     {
-        Button button = Add<Button>(name, parent);
+        Button button = Add<Button>(name, parent, active);
         button.onClick.AddListener(onClick);
         return button;
     }

@@ -197,9 +197,11 @@ namespace UnityEngine
             ignoredLayers.Clear();
         }
 
+        static (int, int) LayerPair(int layer1, int layer2) { return (Math.Min(layer1, layer2), Math.Max(layer1, layer2)); }
+
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
         {
-            var pair = (Math.Min(layer1, layer2), Math.Max(layer1, layer2));
+            var pair = LayerPair(layer1, layer2);
             if (ignore)
                 ignoredLayers.Add(pair);
             else
@@ -283,9 +285,6 @@ namespace UnityEngine
                     if (ReferenceEquals(ra, rb))
                         continue;
                     Collider a = cols[i], b = cols[j];
-                    int la = a.gameObject.layer, lb = b.gameObject.layer;
-                    if (ignoredLayers.Contains((Math.Min(la, lb), Math.Max(la, lb))))
-                        continue;
                     bool trigger = a.isTrigger || b.isTrigger;
                     // Collisions need a moving body; triggers any body.
                     if (!trigger && !moving[i] && !moving[j])
@@ -294,6 +293,8 @@ namespace UnityEngine
                     const float m = ContactOffset;
                     if (lo.x > hi2.x + m || lo2.x > hi.x + m || lo.y > hi2.y + m || lo2.y > hi.y + m
                         || lo.z > hi2.z + m || lo2.z > hi.z + m)
+                        continue;
+                    if (ignoredLayers.Contains(LayerPair(a.gameObject.layer, b.gameObject.layer)))
                         continue;
                     if (Penetration(shapes[i], shapes[j], out _, out Vector3 p) <= -ContactOffset)
                         continue;
@@ -356,11 +357,10 @@ namespace UnityEngine
             if (into >= 0)
                 return;
             r.velocity -= n * into;
-            // Friction of the engine's default material (0.6): the sliding slows by 0.6 of the speed stopped.
-            Vector3 slide = r.velocity - n * Vector3.Dot(r.velocity, n);
-            float speed = slide.magnitude;
+            // Friction of the engine's default material (0.6): what is left, the sliding, slows by 0.6 of the speed stopped.
+            float speed = r.velocity.magnitude;
             if (speed > 0)
-                r.velocity -= slide * Math.Min(1f, 0.6f * -into / speed);
+                r.velocity *= 1f - Math.Min(1f, 0.6f * -into / speed);
         }
 
         static Collision Hit(Collider other, Vector3 p)
