@@ -19,10 +19,12 @@ public class EnemyTests : IDisposable
 
     void Collect(string message, string stack, LogType type) { log.Add(message); }
 
-    /// <summary>The play scene at this level, past its 6 s cutscene, with the instruction hidden.</summary>
+    /// <summary>The play scene at this level without the ally ship, past its 6 s cutscene, with the instruction hidden.</summary>
     static void Play(int level)
     {
         LevelTests.Play(level);
+        // The ally's cannon balls, hitting or resting on the sea in its way, could sink the enemy ship under test.
+        Engine.Find("Levels/Level2/AllyShip").SetActive(false);
         LevelTests.SkipIntro();
     }
 

@@ -53,6 +53,8 @@ public class LevelTests
     public void TimerCountsDownTurnsRedInTheLast15SecondsAndLosesAtZero()
     {
         LevelManager manager = Play(2);
+        // Without the ally, whose fire could sink both enemies and win the level before the time is up.
+        Engine.Find("Levels/Level2/AllyShip").SetActive(false);
         SkipIntro();
         manager.LevelTime = 76f;
         Engine.Run(1f);
