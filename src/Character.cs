@@ -460,10 +460,12 @@ public class Character : Underwater
 
     /// <summary>
     /// Polls layer 0 of bikeAimator each frame until normalizedTime reaches 1, which is one full
-    /// play of the state. A looping state whose time passes 1 also ends the wait.
+    /// play of the state. A looping state whose time passes 1 also ends the wait. The first poll is a
+    /// frame later, once the crossfade has taken effect, as in every wait for a transformation below.
     /// </summary>
     IEnumerator WaitToFinishAnimation()
     {
+        yield return null;
         while (bikeAimator.GetCurrentAnimatorStateInfo(0).normalizedTime < 1f)
         {
             yield return null;
@@ -531,12 +533,11 @@ public class Character : Underwater
 
         Cam.target = submarineToHumanTransformOBJ.transform;
         Cam.ChangeState("TransformationState");
-        // A zero-length crossfade jumps straight into the state, so the wait loop measures this
-        // clip alone.
+        // A zero-length crossfade jumps straight into the state at the next update, so the wait
+        // loop measures this clip alone.
         submarineToHumanTransformOBJ.GetComponent<Animator>().CrossFade("HumanToSub", 0f);
-        // currentController is set after StartCoroutine. The coroutine reads it after its wait
-        // loop, so it sees the new controller only if the loop has yielded at least one frame
-        // first.
+        // currentController is set after StartCoroutine. The coroutine yields a frame before its
+        // wait loop, so it reads the new controller.
         StartCoroutine(WaitToFinishAnimationToSubmarineFromTransformer());
         transformTimer = 0;
         currentController = submarineController;
@@ -545,6 +546,7 @@ public class Character : Underwater
 
     IEnumerator WaitToFinishAnimationToSubmarineFromTransformer()
     {
+        yield return null;
         while (submarineToHumanTransformOBJ.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime < 1f)
         {
             yield return null;
@@ -603,6 +605,7 @@ public class Character : Underwater
 
     IEnumerator WaitToFinishAnimationToTransformerFromSubmarine()
     {
+        yield return null;
         while (submarineToHumanTransformOBJ.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime < 1f)
         {
             yield return null;
@@ -669,6 +672,7 @@ public class Character : Underwater
 
     IEnumerator WaitToFinishAnimationToShipFromTransformer()
     {
+        yield return null;
         while (shipToHumanTransformOBJ.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime < 1f)
         {
             yield return null;
@@ -729,6 +733,7 @@ public class Character : Underwater
 
     IEnumerator WaitToFinishAnimationToTransformerFromShip()
     {
+        yield return null;
         while (shipToHumanTransformOBJ.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime < 1f)
         {
             yield return null;
@@ -794,6 +799,7 @@ public class Character : Underwater
 
     IEnumerator WaitToFinishAnimationToCarFromTransformer()
     {
+        yield return null;
         while (carToHumanTransformOBJ.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime < 1f)
         {
             yield return null;
@@ -858,6 +864,7 @@ public class Character : Underwater
 
     IEnumerator WaitToFinishAnimationToTransformerFromCar()
     {
+        yield return null;
         while (carToHumanTransformOBJ.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime < 1f)
         {
             yield return null;
@@ -920,6 +927,7 @@ public class Character : Underwater
     
     IEnumerator WaitToFinishAnimationTojetFromTransformer()
     {
+        yield return null;
         while (jetToHumanTransformOBJ.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime < 1f)
         {
             yield return null;
@@ -986,6 +994,7 @@ public class Character : Underwater
 
     IEnumerator WaitToFinishAnimationToTransformerFromJet()
     {
+        yield return null;
         while (jetToHumanTransformOBJ.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime < 1f)
         {
             yield return null;
@@ -1048,6 +1057,7 @@ public class Character : Underwater
 
     IEnumerator WaitToFinishAnimationToRinoFromTransformer()
     {
+        yield return null;
         while (rinoToHumanTransformOBJ.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime < 1f)
         {
             yield return null;
@@ -1109,6 +1119,7 @@ public class Character : Underwater
 
     IEnumerator WaitToFinishAnimationToTransformerFromRino()
     {
+        yield return null;
         while (rinoToHumanTransformOBJ.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime < 1f)
         {
             yield return null;

@@ -1,5 +1,7 @@
 // Stand-in for the Unity engine's Animator (UnityEngine): parameters, current state per layer with a normalized
-// time running 0 to 1 in one second of scaled time, and humanoid bones found by name among the children.
+// time running 0 to 1 in one second of scaled time, and humanoid bones found by name among the children. As in
+// the engine, a state that is played or crossfaded to takes effect at the next update: until the next frame the
+// state info still reports the state before it.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -36,6 +38,8 @@ namespace UnityEngine
         Dictionary<string, int> ints = new Dictionary<string, int>();
         Dictionary<int, string> states = new Dictionary<int, string>();
         Dictionary<int, float> entryTimes = new Dictionary<int, float>();
+        Dictionary<int, AnimatorStateInfo> before = new Dictionary<int, AnimatorStateInfo>();
+        Dictionary<int, int> playFrames = new Dictionary<int, int>();
 
         /// <summary>The state of layer 0, for hosts and tests ("" before any).</summary>
         public string currentState { get { return StateOf(0); } }
@@ -73,6 +77,8 @@ namespace UnityEngine
         public void Play(string stateName, int layer = -1)
         {
             layer = System.Math.Max(layer, 0);
+            before[layer] = GetCurrentAnimatorStateInfo(layer);
+            playFrames[layer] = Time.frameCount;
             states[layer] = stateName;
             entryTimes[layer] = Time.time;
         }
@@ -82,6 +88,8 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
+            if (playFrames.TryGetValue(layerIndex, out int frame) && frame == Time.frameCount)
+                return before[layerIndex];
             float entry = entryTimes.TryGetValue(layerIndex, out float t) ? t : 0f;
             return new AnimatorStateInfo(StateOf(layerIndex), (Time.time - entry) / 1f);
         }
