@@ -149,6 +149,9 @@ public class ControllerTests
         Engine.Step(Host.Frame);
         Assert.Equal(FENRARA.CharStates.swimming, human.curState);
         Assert.Equal("SwimmingAnimator", human.anim.runtimeAnimatorController.name);
+        // Eased toward the surface, the swimmer stays in the water.
+        for (int i = 0; i < 120; i++, Engine.Step(Host.Frame))
+            Assert.Equal(FENRARA.CharStates.swimming, human.curState);
 
         human.transform.position = new Vector3(5f, 5f, 0f);
         Engine.Run(0.1f);

@@ -23,7 +23,7 @@ namespace FENRARA
         public GameObject activeModel;
 
         public float underWaterValue = 4f;
-        public float aboveWaterValue = 5f;
+        public float aboveWaterValue = 3.5f;
 
         public Rigidbody rigid;
         public Collider controllerCollider;
