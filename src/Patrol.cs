@@ -249,6 +249,7 @@ public class Patrol : MonoBehaviour,IKillable
 
         if (health <= 0)
         {
+            Die();
             Destroy(GetComponent<GunScript>());
             Debug.LogError("hideeee");
             Destroy(gameObject, 5f);

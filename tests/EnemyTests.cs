@@ -152,6 +152,13 @@ public class EnemyTests : IDisposable
         Assert.True(soldier.Smoke.activeSelf);
         Assert.True(soldier.GetComponent<bl_MiniMapItem>().removed);
         Assert.Equal("Death", soldier.GetComponent<Animator>().currentState);
+        // A weapon touching the other soldier kills it the same way.
+        GameObject blade = new GameObject("Blade") { tag = "Weapon" };
+        blade.transform.parent = new GameObject("Thrower").transform;
+        blade.AddComponent<BoxCollider>().isTrigger = true;
+        blade.transform.position = Find("Soldier2").transform.position + Vector3.up;
+        Engine.Step(Host.Frame);
+        Assert.Equal(objectives - 2, Objectives);
 
         Patrol heli = Find("Helicopter").GetComponent<Patrol>();
         Transform rotor = heli.transform.Find("Rotor");
@@ -160,7 +167,7 @@ public class EnemyTests : IDisposable
         Assert.InRange(Quaternion.Angle(spin, rotor.localRotation), 11f, 13f);
         heli.GetComponent<Health>().TakeDamage(300f);
         Assert.False(heli.GetComponent<BoxCollider>().isTrigger);
-        Assert.Equal(objectives - 2, Objectives);
+        Assert.Equal(objectives - 3, Objectives);
     }
 
     [Fact]
