@@ -29,7 +29,8 @@ using UnityEngine;
  
      Mesh BuildMesh()
      {
-         _mesh = new Mesh();
+         if (_mesh == null)
+             _mesh = new Mesh();
          // Half-width of the far square equals tan(half angle) times range; for a 60 degree spot
          // with range 10 that is about 5.77.
          float dist = (Mathf.Tan(_light.spotAngle * Mathf.Deg2Rad * 0.5f)) * _light.range;

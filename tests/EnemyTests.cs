@@ -259,6 +259,8 @@ public class EnemyTests : IDisposable
 
         light.range = 10f;
         Engine.Step(Host.Frame);
-        Assert.Equal(10f, beam.GetComponent<MeshFilter>().mesh.vertices[2].z);
+        // The one mesh is rebuilt in place, not a new one each frame.
+        Assert.Same(mesh, beam.GetComponent<MeshFilter>().mesh);
+        Assert.Equal(10f, mesh.vertices[2].z);
     }
 }
