@@ -125,9 +125,8 @@ public class BattleShip : MonoBehaviour, IKillable
         }
         m_com.position = COM + transform.position;
 
-        // centerOfMass is local to the rigidbody, yet a world position is assigned here, so the
-        // result shifts as the ship moves away from the origin.
-        floatObject.objectRigidBody.centerOfMass = m_com.position;
+        // centerOfMass is local to the rigidbody, so the child's local position is assigned.
+        floatObject.objectRigidBody.centerOfMass = m_com.localPosition;
 
 
     }

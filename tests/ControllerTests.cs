@@ -240,6 +240,7 @@ public class ControllerTests
         ship.transform.position = new Vector3(60f, 0f, 0f);
         Engine.Run(3f);
         Assert.InRange(ship.transform.position.y, -1.5f, -0.5f);
+        Assert.True(ship.GetComponent<Rigidbody>().centerOfMass.magnitude < 0.01f);   // its own COM (none), 60 from the origin
         Hold("Vertical", 1f, 120);
         Assert.True(ship.transform.position.z > 2f);
         Input.SetAxis("Vertical", 1f);
