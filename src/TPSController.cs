@@ -138,7 +138,7 @@ public class TPSController : MonoBehaviour, IKillable
 
         // An unknown id leaves the current state unchanged; a configured state with an empty id
         // can never be chosen.
-        if(instance.stateId != string.Empty)
+        if(!string.IsNullOrEmpty(instance.stateId))
         {
             currentState = instance;
             activeStateID = currentState.stateId;

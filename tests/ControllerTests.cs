@@ -180,6 +180,8 @@ public class ControllerTests
         Host.Execute("click Player/RobotController Aim");
         Assert.Equal("CharacterNormal", CameraManager.singelton.activeStateID);
         Assert.Equal("Normal", robot.activeStateID);
+        robot.ChangeState("Running");   // not configured: the state stays
+        Assert.Equal("Normal", robot.activeStateID);
 
         player.myHealth.TakeDamage(100f);
         Animator anim = robot.GetComponent<Animator>();
