@@ -187,14 +187,14 @@ public class BattleShip : MonoBehaviour, IKillable
         position = Vector3.zero;
 
         // Only the Water layer is hit, within 600 units; a miss falls back to a point 600 units
-        // along the camera forward measured from the world origin, not the camera.
+        // ahead of the camera.
         if (Physics.Raycast(camRay, out gunOffset, 600, LayerMask.GetMask("Water")))
         {
             position = gunOffset.point;
         }
         else
         {
-            position = Camera.main.transform.forward * 600.0f;
+            position = Camera.main.transform.position + Camera.main.transform.forward * 600.0f;
         }
         if ((input.fire) && (cannons != null))
         {

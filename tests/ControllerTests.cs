@@ -266,6 +266,19 @@ public class ControllerTests
         Host.Execute("press Fire1");
         Engine.Run(0.5f);
         Assert.Equal(8, Object.FindObjectsOfType<Missile>().Length);
+
+        // Aimed over the sea's edge, a volley heads for the point 600 ahead of the camera.
+        Host.Execute("release Fire1");
+        Host.Execute("release Fire2");
+        Host.Execute("press Fire2");   // aiming off, so the rig turns again
+        Host.Execute("release Fire2");
+        Hold("Mouse Y", 1f, 1);
+        Host.Execute("press Fire2");
+        Engine.Run(3f);
+        Host.Execute("press Fire1");
+        Missile[] balls = Object.FindObjectsOfType<Missile>();
+        Vector3 ahead = Camera.main.transform.forward, v = balls[balls.Length - 1].GetComponent<Rigidbody>().velocity;
+        Assert.InRange(Vector3.Angle(new Vector3(ahead.x, 0f, ahead.z), new Vector3(v.x, 0f, v.z)), 0f, 1f);
     }
 
     [Fact]
