@@ -11,6 +11,6 @@ public class HeliWingsRotator : MonoBehaviour
     void Update()
     {
         // Turns speed degrees per second, independent of frame rate through Time.deltaTime.
-        transform.rotation *= Quaternion.Euler(transform.up * Time.deltaTime * speed);
+        transform.rotation *= Quaternion.Euler(Vector3.up * Time.deltaTime * speed);
     }
 }

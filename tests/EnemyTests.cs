@@ -162,9 +162,11 @@ public class EnemyTests : IDisposable
 
         Patrol heli = Find("Helicopter").GetComponent<Patrol>();
         Transform rotor = heli.transform.Find("Rotor");
+        heli.transform.rotation = Quaternion.Euler(0f, 0f, 30f);   // banked, the rotor still spins about its own axis
         Quaternion spin = rotor.localRotation;
         Engine.Step(Host.Frame);
         Assert.InRange(Quaternion.Angle(spin, rotor.localRotation), 11f, 13f);
+        Assert.InRange(Vector3.Angle(Vector3.up, rotor.localRotation * Vector3.up), 0f, 0.1f);
         heli.GetComponent<Health>().TakeDamage(300f);
         Assert.False(heli.GetComponent<BoxCollider>().isTrigger);
         Assert.Equal(objectives - 3, Objectives);
