@@ -40,7 +40,7 @@ public class GunScript : MonoBehaviour
             // Cooldown is 1 / FireRate seconds; FireRate 2 gives 0.5 s between shots.
             NextTimeToFire = Time.time + 1f / FireRate;
             GunPlay.Play();
-            if (!MuzzleFlash.isPlaying)
+            if (MuzzleFlash.isPlaying)
             {
                 MuzzleFlash.Stop();
             }

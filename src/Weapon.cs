@@ -38,9 +38,9 @@ public class Weapon : MonoBehaviour
         AllRef.instance.FXPlayerSound.Play();
         Ray shootRay = new Ray(this.transform.position, direction);
         RaycastHit hit;
+        float bulletLife = this.bulletLife;
         if (Physics.Raycast(shootRay, out hit, 100))
         {
-            float bulletLife = this.bulletLife;
             float startSpeed = shootEffect.main.startSpeed.constant;
             float travelDist = (hit.point - this.transform.position).magnitude;
 
@@ -55,11 +55,12 @@ public class Weapon : MonoBehaviour
                 damageableObjects.TakeDamage(power);
                 Character.Instance.enemyHealthSlider.value = damageableObjects.CurrentHealth;
             }
-            var mainModule = shootEffect.main;
-
-
-            mainModule.startLifetimeMultiplier = bulletLife;
         }
+        // A miss keeps the full bulletLife rather than the last hit's travel time.
+        var mainModule = shootEffect.main;
+
+
+        mainModule.startLifetimeMultiplier = bulletLife;
         // The timer resets on every shot, hit or miss.
         timer = 0;
     }
