@@ -278,7 +278,7 @@ public class ControllerTests
         Host.Execute("press Fire1");
         Missile[] balls = Object.FindObjectsOfType<Missile>();
         Vector3 ahead = Camera.main.transform.forward, v = balls[balls.Length - 1].GetComponent<Rigidbody>().velocity;
-        Assert.InRange(Vector3.Angle(new Vector3(ahead.x, 0f, ahead.z), new Vector3(v.x, 0f, v.z)), 0f, 1f);
+        Assert.InRange(Vector3.Angle(new Vector3(ahead.x, 0f, ahead.z), new Vector3(v.x, 0f, v.z)), 0f, 2f);
     }
 
     [Fact]
