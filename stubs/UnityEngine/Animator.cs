@@ -83,7 +83,7 @@ namespace UnityEngine
             entryTimes[layer] = Time.time;
         }
 
-        // The transition is immediate: the new state starts at once.
+        // The transition takes no time: the new state starts whole at the next update.
         public void CrossFade(string stateName, float transitionDuration, int layer = -1) { Play(stateName, layer); }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
