@@ -137,14 +137,14 @@ public class BattleShip : MonoBehaviour, IKillable
         {
             // Runs every frame, so camera state and button visibility are forced each frame, not
             // only when aiming toggles.
-            CameraManager.singelton.ChangeState("ShipAiming");
+            CameraManager.singleton.ChangeState("ShipAiming");
             Character.Instance.transformToShipBTN2.SetActive(false);
             AllRef.instance.CameraManagerObj.GetComponent<CameraManager>().isController = false;
 
         }
         else
         {
-            CameraManager.singelton.ChangeState("Ship");
+            CameraManager.singleton.ChangeState("Ship");
             AllRef.instance.CameraManagerObj.GetComponent<CameraManager>().isController = true;
             Character.Instance.transformToShipBTN2.SetActive(true);
 
@@ -156,7 +156,7 @@ public class BattleShip : MonoBehaviour, IKillable
             {
                 // All cannons share the camera's forward direction; the scale by 100 has no effect
                 // on LookRotation.
-                Quaternion targetRot =  Quaternion.LookRotation(CameraManager.singelton.transform.forward * 100);    // rotation to look where player is aiming
+                Quaternion targetRot =  Quaternion.LookRotation(CameraManager.singleton.transform.forward * 100);    // rotation to look where player is aiming
                 cannons[i].transform.rotation = targetRot;
             }
         }

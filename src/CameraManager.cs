@@ -21,7 +21,7 @@ public class CameraState
 /// </summary>
 public class CameraManager : MonoBehaviour
 {
-    public static CameraManager singelton;
+    public static CameraManager singleton;
 
     #region Public Variables
     public Transform target;
@@ -59,7 +59,7 @@ public class CameraManager : MonoBehaviour
 
     void Awake()
     {
-        singelton = this;
+        singleton = this;
 
         if (cameraTrans == null)
         {

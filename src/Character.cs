@@ -169,7 +169,7 @@ public class Character : Underwater
         ChangeControllerInput();
 
         // The aim direction is reset to the camera's forward every frame.
-        direction = CameraManager.singelton.transform.forward;
+        direction = CameraManager.singleton.transform.forward;
 
         FindWater();
         EnemyHealthTrack();

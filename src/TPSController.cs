@@ -45,7 +45,7 @@ public class TPSController : MonoBehaviour, IKillable
     }
     #endregion
 
-    #region Singelton
+    #region Singleton
     public static TPSController TPS
     {
         get
@@ -239,12 +239,12 @@ public class TPSController : MonoBehaviour, IKillable
     {
         if (aiming)
         {
-            CameraManager.singelton.ChangeState("CharacterAiming");
+            CameraManager.singleton.ChangeState("CharacterAiming");
             ChangeState("Aiming");
         }
         else
         {
-            CameraManager.singelton.ChangeState("CharacterNormal");
+            CameraManager.singleton.ChangeState("CharacterNormal");
             ChangeState("Normal");
         }
     }

@@ -175,10 +175,10 @@ public class ControllerTests
         Assert.Equal(5f, robot.transform.position.y, 3);
 
         Host.Execute("click Player/RobotController Aim");
-        Assert.Equal("CharacterAiming", CameraManager.singelton.activeStateID);
+        Assert.Equal("CharacterAiming", CameraManager.singleton.activeStateID);
         Assert.Equal("Aiming", robot.activeStateID);
         Host.Execute("click Player/RobotController Aim");
-        Assert.Equal("CharacterNormal", CameraManager.singelton.activeStateID);
+        Assert.Equal("CharacterNormal", CameraManager.singleton.activeStateID);
         Assert.Equal("Normal", robot.activeStateID);
         robot.ChangeState("Running");   // not configured: the state stays
         Assert.Equal("Normal", robot.activeStateID);
@@ -252,7 +252,7 @@ public class ControllerTests
         Input.SetAxis("Vertical", 0f);
 
         Host.Execute("press Fire2");
-        Assert.Equal("ShipAiming", CameraManager.singelton.activeStateID);
+        Assert.Equal("ShipAiming", CameraManager.singleton.activeStateID);
         Assert.True(Character.Instance.crossHiar.gameObject.activeSelf);
         Host.Execute("press Fire1");
         Host.Execute("release Fire1");
