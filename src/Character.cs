@@ -268,7 +268,7 @@ public class Character : Underwater
         enemyHealthSlider.maxValue = totalEnemyHealth;
 
         //Enemy Health
-        float currentEnemyHealthh = 0;
+        float currentEnemyHealth = 0;
         for (int i = 0; i < enemies.Length; i++)
         {
             if (enemies[i].battleShip.Type == BattleShip.ShipType.Enemy)
@@ -277,10 +277,10 @@ public class Character : Underwater
                 {
                     continue;
                 }
-                currentEnemyHealthh = currentEnemyHealthh + enemies[i].myHealth.CurrentHealth;
+                currentEnemyHealth = currentEnemyHealth + enemies[i].myHealth.CurrentHealth;
             }
         }
-        enemyHealthSlider.value = currentEnemyHealthh;
+        enemyHealthSlider.value = currentEnemyHealth;
     }
 
     /// <summary>
@@ -399,9 +399,9 @@ public class Character : Underwater
             UITypes[i].blocksRaycasts = false;
         }
         
-        // This local hides the component's own transform property. It holds the outgoing
-        // controller, so the incoming one starts at the same place and heading.
-        Transform transform = currentController.transform;
+        // The outgoing controller's transform, so the incoming one starts at the same place and
+        // heading.
+        Transform outgoing = currentController.transform;
         // Each call flips between two forms. When change is false the index is 0, and when it is
         // true the index is 1, so controllers needs at least two entries.
         change = !change;
@@ -409,22 +409,22 @@ public class Character : Underwater
         
 
         SoundManager.Instance.PlayEffect(SoundManager.Instance.transformingSound);
-        controllers[activeControllerIndex].transform.position = transform.position;
-        controllers[activeControllerIndex].transform.rotation = transform.rotation;
+        controllers[activeControllerIndex].transform.position = outgoing.position;
+        controllers[activeControllerIndex].transform.rotation = outgoing.rotation;
 
-        Rigidbody riggbody = controllers[activeControllerIndex].GetComponent<Rigidbody>();
+        Rigidbody rigidbody = controllers[activeControllerIndex].GetComponent<Rigidbody>();
         // The velocity is read from the outgoing controller before currentController is reassigned
         // below. After the swap the same lookup would return the incoming body.
         Vector3 vel = currentController.GetComponent<Rigidbody>().velocity;
 
-        riggbody.velocity = Vector3.zero;
+        rigidbody.velocity = Vector3.zero;
 
         Cam.target = controllers[activeControllerIndex].transform;
         currentController = controllers[activeControllerIndex];
 
         // The incoming controller keeps the momentum of the outgoing one, so a switch in motion
         // does not stop the player dead.
-        riggbody.velocity = vel;
+        rigidbody.velocity = vel;
 
         DemoTransformation.transform.position = currentController.transform.position;
         DemoTransformation.transform.rotation = currentController.transform.rotation;
@@ -522,9 +522,9 @@ public class Character : Underwater
 
         // This is still the outgoing controller, so the velocity cleared here belongs to the form
         // being left, not to the one being entered.
-        Rigidbody riggbody = currentController.GetComponent<Rigidbody>();
+        Rigidbody rigidbody = currentController.GetComponent<Rigidbody>();
 
-        riggbody.velocity = Vector3.zero;
+        rigidbody.velocity = Vector3.zero;
         
         
         submarineToHumanTransformOBJ.transform.position = currentController.transform.position;
@@ -585,9 +585,9 @@ public class Character : Underwater
         humanoidController.transform.position = currentController.transform.position;
         humanoidController.transform.rotation = currentController.transform.rotation;
 
-        Rigidbody riggbody = currentController.GetComponent<Rigidbody>();
+        Rigidbody rigidbody = currentController.GetComponent<Rigidbody>();
 
-        riggbody.velocity = Vector3.zero;
+        rigidbody.velocity = Vector3.zero;
 
         
         submarineToHumanTransformOBJ.transform.position = currentController.transform.position;
@@ -652,9 +652,9 @@ public class Character : Underwater
         shipController.transform.position = currentController.transform.position;
         shipController.transform.rotation = currentController.transform.rotation;
 
-        Rigidbody riggbody = currentController.GetComponent<Rigidbody>();
+        Rigidbody rigidbody = currentController.GetComponent<Rigidbody>();
 
-        riggbody.velocity = Vector3.zero;
+        rigidbody.velocity = Vector3.zero;
 
 
         shipToHumanTransformOBJ.transform.position = currentController.transform.position;
@@ -713,9 +713,9 @@ public class Character : Underwater
         humanoidController.transform.position = currentController.transform.position;
         humanoidController.transform.rotation = currentController.transform.rotation;
 
-        Rigidbody riggbody = currentController.GetComponent<Rigidbody>();
+        Rigidbody rigidbody = currentController.GetComponent<Rigidbody>();
 
-        riggbody.velocity = Vector3.zero;
+        rigidbody.velocity = Vector3.zero;
 
 
         shipToHumanTransformOBJ.transform.position = currentController.transform.position;
@@ -779,9 +779,9 @@ public class Character : Underwater
         carController.transform.position = currentController.transform.position;
         carController.transform.rotation = currentController.transform.rotation;
 
-        Rigidbody riggbody = currentController.GetComponent<Rigidbody>();
+        Rigidbody rigidbody = currentController.GetComponent<Rigidbody>();
 
-        riggbody.velocity = Vector3.zero;
+        rigidbody.velocity = Vector3.zero;
 
 
         carToHumanTransformOBJ.transform.position = currentController.transform.position;
@@ -844,9 +844,9 @@ public class Character : Underwater
         humanoidController.transform.position = currentController.transform.position;
         humanoidController.transform.rotation = currentController.transform.rotation;
 
-        Rigidbody riggbody = currentController.GetComponent<Rigidbody>();
+        Rigidbody rigidbody = currentController.GetComponent<Rigidbody>();
 
-        riggbody.velocity = Vector3.zero;
+        rigidbody.velocity = Vector3.zero;
 
 
         carToHumanTransformOBJ.transform.position = currentController.transform.position;
@@ -907,9 +907,9 @@ public class Character : Underwater
         jetController.transform.position = currentController.transform.position;
         jetController.transform.rotation = currentController.transform.rotation;
 
-        Rigidbody riggbody = currentController.GetComponent<Rigidbody>();
+        Rigidbody rigidbody = currentController.GetComponent<Rigidbody>();
 
-        riggbody.velocity = Vector3.zero;
+        rigidbody.velocity = Vector3.zero;
 
 
         jetToHumanTransformOBJ.transform.position = currentController.transform.position;
@@ -919,13 +919,13 @@ public class Character : Underwater
         Cam.target = jetToHumanTransformOBJ.transform;
         Cam.ChangeState("TransformationState");
         jetToHumanTransformOBJ.GetComponent<Animator>().CrossFade("HumanToJet", 0f);
-        StartCoroutine(WaitToFinishAnimationTojetFromTransformer());
+        StartCoroutine(WaitToFinishAnimationToJetFromTransformer());
         transformTimer = 0;
         currentController = jetController;
         currenctControllerType = "Jet";
     }
     
-    IEnumerator WaitToFinishAnimationTojetFromTransformer()
+    IEnumerator WaitToFinishAnimationToJetFromTransformer()
     {
         yield return null;
         while (jetToHumanTransformOBJ.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime < 1f)
@@ -948,7 +948,7 @@ public class Character : Underwater
         // rino hides it.
         crossHiar.gameObject.SetActive(true);
         AllRef.instance.blminimap.m_Target = currentController;
-        StopCoroutine(WaitToFinishAnimationTojetFromTransformer());
+        StopCoroutine(WaitToFinishAnimationToJetFromTransformer());
     }
 
     //---------------------------------------------------------------------------
@@ -973,9 +973,9 @@ public class Character : Underwater
         // rotation it last had.
         humanoidController.transform.position = currentController.transform.position;
         
-        Rigidbody riggbody = currentController.GetComponent<Rigidbody>();
+        Rigidbody rigidbody = currentController.GetComponent<Rigidbody>();
 
-        riggbody.velocity = Vector3.zero;
+        rigidbody.velocity = Vector3.zero;
 
 
         jetToHumanTransformOBJ.transform.position = currentController.transform.position;
@@ -1037,9 +1037,9 @@ public class Character : Underwater
         rinoController.transform.position = currentController.transform.position;
         rinoController.transform.rotation = currentController.transform.rotation;
 
-        Rigidbody riggbody = currentController.GetComponent<Rigidbody>();
+        Rigidbody rigidbody = currentController.GetComponent<Rigidbody>();
 
-        riggbody.velocity = Vector3.zero;
+        rigidbody.velocity = Vector3.zero;
 
 
         rinoToHumanTransformOBJ.transform.position = currentController.transform.position;
@@ -1098,9 +1098,9 @@ public class Character : Underwater
 
         humanoidController.transform.position = currentController.transform.position;
 
-        Rigidbody riggbody = currentController.GetComponent<Rigidbody>();
+        Rigidbody rigidbody = currentController.GetComponent<Rigidbody>();
 
-        riggbody.velocity = Vector3.zero;
+        rigidbody.velocity = Vector3.zero;
 
 
         rinoToHumanTransformOBJ.transform.position = currentController.transform.position;
@@ -1209,8 +1209,8 @@ public class Character : Underwater
 
         foreach (GameObject controller in controllers)
         {
-            IKillable IK = controller.GetComponent<IKillable>();
-            IK.Revive();
+            IKillable killable = controller.GetComponent<IKillable>();
+            killable.Revive();
         }
 
     }
