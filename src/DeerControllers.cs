@@ -114,18 +114,17 @@ public enum DeerState
         {
         // The ray starts 2.5 above the pivot and reaches 3.3 down, so ground up to 0.8 below the
         // pivot still counts as contact.
-        Vector3 orgin = gameObject.transform.position;
-        orgin.y += 2.5f;
+        Vector3 origin = gameObject.transform.position;
+        origin.y += 2.5f;
         Vector3 dir = -Vector3.up;
         float distance = 3.3f;
-        Debug.DrawRay(orgin, dir * distance, Color.red);
-        Ray ray = new Ray(orgin, dir);
+        Debug.DrawRay(origin, dir * distance, Color.red);
+        Ray ray = new Ray(origin, dir);
         RaycastHit hit;
 
         if (Physics.Raycast(ray,out hit,distance))
         {
-            Vector3 tp = hit.point;
-            transform.position = tp;
+            transform.position = hit.point;
             return true;
         }
         return false;
@@ -133,12 +132,9 @@ public enum DeerState
 
         void InputHandle()
         {
-            float v = CrossPlatformInputManager.GetAxis("Vertical");
-            float h = CrossPlatformInputManager.GetAxis("Horizontal");
+            vertical = CrossPlatformInputManager.GetAxis("Vertical");
+            horizontal = CrossPlatformInputManager.GetAxis("Horizontal");
         fireInput = CrossPlatformInputManager.GetButton("Fire1");
-
-        vertical = v;
-            horizontal = h;
         }
 
         void HandleGround()
@@ -226,8 +222,7 @@ public enum DeerState
 
         void HandleAnimationNormal()
         {
-            float m = moveAmount;
-            anim.SetFloat("vertical", m, 0.3f, delta);
+            anim.SetFloat("vertical", moveAmount, 0.3f, delta);
             anim.SetFloat("horizontal", 0, 0.3f, delta);
 
             anim.SetBool("onAir", !states.onGround);
