@@ -72,7 +72,7 @@ namespace FENRARA
 
             // Clones the assigned prefab and replaces the reference, so activeModel afterwards
             // points at the scene instance.
-            GameObject newModel = Instantiate(activeModel, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject newModel = Instantiate(activeModel, Vector3.zero, Quaternion.identity);
             activeModel = newModel;
 
             //Setup our model
@@ -256,10 +256,7 @@ namespace FENRARA
                 return;
 
             float speed = stats.aimSpeed;
-            Vector3 v = Vector3.zero;
-            v = (inp.moveDirection * speed);
-
-            rigid.velocity = v;
+            rigid.velocity = (inp.moveDirection * speed);
         }
 
         void HandleRotationNormal()
@@ -307,18 +304,15 @@ namespace FENRARA
         void HandleAnimationNormal()
         {
 
-            float v = inp.moveAmount;
             // The 0.15 damp time smooths blend-tree parameters over frames.
-            anim.SetFloat("vertical", v, 0.15f, delta);
+            anim.SetFloat("vertical", inp.moveAmount, 0.15f, delta);
             anim.SetFloat("horizontal", 0,0.15f, delta);
         }
 
         void HandleAnimationAiming()
         {
-            float h = inp.horizontal;
-            float v = inp.vertical;
-            anim.SetFloat("horizontal", h, 0.15f, delta);
-            anim.SetFloat("vertical", v, 0.15f, delta);
+            anim.SetFloat("horizontal", inp.horizontal, 0.15f, delta);
+            anim.SetFloat("vertical", inp.vertical, 0.15f, delta);
         }
 
         bool OnGround()
@@ -336,10 +330,9 @@ namespace FENRARA
             RaycastHit hit;
             if (Physics.Raycast(ray, out hit, dis, ignoreGroundCheckLayers))
             {
-                Vector3 targetPosition = hit.point;
                 // A hit snaps the body onto the hit point, which is how it sticks to slopes and
                 // steps.
-                this.transform.position = targetPosition;
+                this.transform.position = hit.point;
 
                 r = true;
             }
@@ -413,11 +406,11 @@ namespace FENRARA
             rigid.drag = 0f;
 
             // The 2000 factor makes this much faster than surface movement.
-            float effectiveFiringRange = stats.moveSpeed * 2000;
+            float underwaterSpeed = stats.moveSpeed * 2000;
 
             Vector3 v = inp.moveDirection;
 
-            rigid.velocity = (v * (effectiveFiringRange));
+            rigid.velocity = (v * (underwaterSpeed));
 
             HandleRotationUnderwater(v);
         }
@@ -443,9 +436,8 @@ namespace FENRARA
         {
             Vector3 newPos = this.transform.position;
             newPos.y = aboveWaterValue;
-            Vector3 posToMove = newPos;
             // Eases toward surface height at a fixed rate of 1 per second scaled by frame time.
-            this.transform.position = Vector3.Lerp(this.transform.position, posToMove, 1f * Time.deltaTime);
+            this.transform.position = Vector3.Lerp(this.transform.position, newPos, 1f * Time.deltaTime);
 
 
             if (inp.moveAmount > 0.05f)
@@ -476,13 +468,13 @@ namespace FENRARA
             EquipRuntimeWeapon(weaponManager.mainWeapon);
         }
 
-        void CreateRuntimeWeapon(string id, ref RunTimeWeapons r_m_w)
+        void CreateRuntimeWeapon(string id, ref RunTimeWeapons slot)
         {
             Weapon w = r_manager.GetWeapon(id);
 
             RunTimeWeapons rw = r_manager.runTime.WeaponToRunTimeWeapons(w);
 
-            GameObject ins = Instantiate(w.gunPrefab) as GameObject;
+            GameObject ins = Instantiate(w.gunPrefab);
             rw.modelInstance = ins;
             rw.weaponActual = w;
 
@@ -493,16 +485,16 @@ namespace FENRARA
             Transform parent = anim.GetBoneTransform(HumanBodyBones.RightHand);
             // Intermediate holder under the right hand, oriented along the hand's right axis, so
             // startRot_atHand is applied relative to it.
-            GameObject k = new GameObject();
-            k.transform.parent = parent;
-            k.transform.localPosition = Vector3.zero;
-            k.transform.rotation = Quaternion.LookRotation(parent.right);
+            GameObject holder = new GameObject();
+            holder.transform.parent = parent;
+            holder.transform.localPosition = Vector3.zero;
+            holder.transform.rotation = Quaternion.LookRotation(parent.right);
 
-            ins.transform.parent = k.transform;
+            ins.transform.parent = holder.transform;
             ins.transform.localPosition = Vector3.zero;
             ins.transform.localEulerAngles = w.startRot_atHand;
 
-            r_m_w = rw;
+            slot = rw;
         }
 
         public void EquipRuntimeWeapon(RunTimeWeapons rw)
