@@ -65,7 +65,7 @@ public class CombatTests
         Assert.Equal(60, runtime.curCarrying);
         Assert.Contains(runtime, resources.runTime.runtime_weapons);
         runtime.modelInstance = new GameObject("Pistol");
-        resources.runTime.RutimeWeapon(runtime);
+        resources.runTime.RemoveRuntimeWeapon(runtime);
         Engine.Step(Host.Frame);
         Assert.Empty(resources.runTime.runtime_weapons);
         Assert.True(runtime.modelInstance == null);

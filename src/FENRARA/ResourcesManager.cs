@@ -62,7 +62,7 @@ namespace FENRARA {
 			return r;
 		}
 
-		public void RutimeWeapon(RunTimeWeapons rw)
+		public void RemoveRuntimeWeapon(RunTimeWeapons rw)
 		{
 			if (rw.modelInstance)
 				GameObject.Destroy(rw.modelInstance);
