@@ -11,11 +11,11 @@ public class AirCraft : MonoBehaviour, IKillable {
     bool power = false;
     float horizontal, vertical;
     public Slider speedSlider;
-    private Rigidbody m_Rigibody;
+    private Rigidbody m_Rigidbody;
 
     // Use this for initialization 
     void Start () {
-        m_Rigibody = GetComponent<Rigidbody>();
+        m_Rigidbody = GetComponent<Rigidbody>();
     }
 
     void OnEnable()
@@ -40,12 +40,11 @@ public class AirCraft : MonoBehaviour, IKillable {
         tilt = Mathf.Clamp(tilt, -60, 60);
         r.x = -tilt;
 
-        Quaternion quat = Quaternion.Euler(r);
         // The factor 4 * deltaTime eases toward the target, e.g. at 60 fps it covers about 6.7% of
         // the gap each frame.
         transform.rotation = Quaternion.Lerp(
             transform.rotation,
-            quat,
+            Quaternion.Euler(r),
             4f * Time.deltaTime);
     }
 
@@ -53,7 +52,7 @@ public class AirCraft : MonoBehaviour, IKillable {
     {
         // VelocityChange ignores mass and adds slider value to velocity every physics step, so
         // speed keeps growing while the slider is above zero.
-        m_Rigibody.AddForce(transform.forward * speedSlider.value, ForceMode.VelocityChange);
+        m_Rigidbody.AddForce(transform.forward * speedSlider.value, ForceMode.VelocityChange);
     }
     public void Die()
     {

@@ -234,10 +234,10 @@ public class Patrol : MonoBehaviour,IKillable
 	public void RangeAttacks()
 	{
         // The target keeps this enemy's own height, so it turns only around the vertical axis.
-        Vector3 targetPostition = new Vector3(AllRef.instance.charactermanager.currentController.transform.position.x,
+        Vector3 targetPosition = new Vector3(AllRef.instance.charactermanager.currentController.transform.position.x,
                                        this.transform.position.y,
                                        AllRef.instance.charactermanager.currentController.transform.position.z);
-        this.transform.LookAt(targetPostition);
+        this.transform.LookAt(targetPosition);
 
         GetComponent<GunScript>().Shoot();
 	}

@@ -19,7 +19,7 @@ public class RatingDialog : MonoBehaviour
     void Start()
     {
 
-        HideDilaog();
+        HideDialog();
 
         // The counter restarts once per app session, the first time this runs with IsGameStart
         // false.
@@ -37,27 +37,27 @@ public class RatingDialog : MonoBehaviour
         // on the 3rd, no on the 6th. Each showing resets the count to 0.
         if (PlayerPrefs.GetInt(PREF_RATING_RESPONSE, RATING_RESPONSE_LATER) == RATING_RESPONSE_RATEUS && count == 10)
         {
-            showDilaog();
+            ShowDialog();
             PlayerPrefs.SetInt(PREF_NO_OF_TIMES_PLAYED, 0);
         }
         else if (PlayerPrefs.GetInt(PREF_RATING_RESPONSE, RATING_RESPONSE_LATER) == RATING_RESPONSE_LATER && count == 3)
         {
-            showDilaog();
+            ShowDialog();
             PlayerPrefs.SetInt(PREF_NO_OF_TIMES_PLAYED, 0);
         }
         else if (PlayerPrefs.GetInt(PREF_RATING_RESPONSE, RATING_RESPONSE_LATER) == RATING_RESPONSE_NO && count == 6)
         {
-            showDilaog();
+            ShowDialog();
             PlayerPrefs.SetInt(PREF_NO_OF_TIMES_PLAYED, 0);
         }
     }
 
-    private void showDilaog()
+    private void ShowDialog()
     {
         RateUsDilog.SetActive(true);
     }
 
-    private void HideDilaog()
+    private void HideDialog()
     {
         RateUsDilog.SetActive(false);
     }
@@ -74,7 +74,7 @@ public class RatingDialog : MonoBehaviour
                     GameAnalytics.NewProgressionEvent(GAProgressionStatus.Undefined, "MainMenu", "RateUsBtnClick", "NoBtnClick");
                     PlayerPrefs.SetInt(PREF_RATING_RESPONSE, RATING_RESPONSE_NO);
 
-                    HideDilaog();
+                    HideDialog();
                     // Answering no also opens a feedback email.
                     SendMail();
                     break;
@@ -85,7 +85,7 @@ public class RatingDialog : MonoBehaviour
                     PlayerPrefs.SetInt(PREF_RATING_RESPONSE, RATING_RESPONSE_RATEUS);
                     Application.OpenURL(ConsoliAds.Instance.RateUsURL());
 
-                    HideDilaog();
+                    HideDialog();
                     break;
                 }
             case "later":
@@ -93,7 +93,7 @@ public class RatingDialog : MonoBehaviour
                     GameAnalytics.NewProgressionEvent(GAProgressionStatus.Undefined, "MainMenu", "RateUsBtnClick", "LaterBtnClick");
                     PlayerPrefs.SetInt(PREF_RATING_RESPONSE, RATING_RESPONSE_LATER);
 
-                    HideDilaog();
+                    HideDialog();
                     break;
                 }
 

@@ -84,10 +84,10 @@ public class TPSController : MonoBehaviour, IKillable
 
 	void Start ()
     {
-        DefualtState();
+        DefaultState();
     }
 
-    void DefualtState()
+    void DefaultState()
     {
         // With no states configured, a Normal state with default speeds is created so movement has
         // values.
@@ -117,7 +117,7 @@ public class TPSController : MonoBehaviour, IKillable
     /// Returns a new empty state when no id matches; ChangeState uses its empty id to detect the
     /// miss.
     /// </summary>
-    CharStates GetSate(string id)
+    CharStates GetState(string id)
     {
         CharStates instance = new CharStates();
 
@@ -134,7 +134,7 @@ public class TPSController : MonoBehaviour, IKillable
 
     public void ChangeState(string id)
     {
-        CharStates instance = GetSate(id);
+        CharStates instance = GetState(id);
 
         // An unknown id leaves the current state unchanged; a configured state with an empty id
         // can never be chosen.
@@ -283,11 +283,11 @@ public class TPSController : MonoBehaviour, IKillable
         // High drag on the ground stops sliding after VelocityChange pushes; none in the air.
         playerRigidbody.drag = grounded ? 10 : 0;
 
-        Vector3 rayStarPos = transform.position + (Vector3.up * 2f);
+        Vector3 rayStartPos = transform.position + (Vector3.up * 2f);
 
         for (int i = -1; i <=1; i++)
         {
-            Vector3 lightRay = rayStarPos + (transform.right * i);
+            Vector3 lightRay = rayStartPos + (transform.right * i);
             Debug.DrawRay(lightRay, transform.forward * 4, Color.red, 0);
             lightRay += transform.forward;
             Debug.DrawRay(lightRay, -Vector3.up * 2, Color.red, 0);

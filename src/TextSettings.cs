@@ -10,13 +10,13 @@ public class TextSettings : MonoBehaviour
 {
 
 	public Font globalFontStyle;
-	private Text[] textsInTHeScene;
+	private Text[] textsInTheScene;
 
 	public void ApplyGlobalFont() {
-		textsInTHeScene = FindObjectsOfType<Text>();
+		textsInTheScene = FindObjectsOfType<Text>();
 
-		for (int i = 0; i < textsInTHeScene.Length; i++) {
-			textsInTHeScene [i].font = globalFontStyle;
+		for (int i = 0; i < textsInTheScene.Length; i++) {
+			textsInTheScene [i].font = globalFontStyle;
 		}
 	}
 	

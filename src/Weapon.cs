@@ -47,13 +47,13 @@ public class Weapon : MonoBehaviour
             // Particle lifetime becomes the travel time so the shot ends at the hit point; 20
             // units at speed 40 gives 0.5 s.
             bulletLife = travelDist / startSpeed;
-            var damageableObjects = hit.collider.GetComponentInParent<IDamageable>();
+            var damageableObject = hit.collider.GetComponentInParent<IDamageable>();
 
-            if (damageableObjects != null)
+            if (damageableObject != null)
             {
                 print("Player Health is Decreased - Weapon not mine");
-                damageableObjects.TakeDamage(power);
-                Character.Instance.enemyHealthSlider.value = damageableObjects.CurrentHealth;
+                damageableObject.TakeDamage(power);
+                Character.Instance.enemyHealthSlider.value = damageableObject.CurrentHealth;
             }
         }
         // A miss keeps the full bulletLife rather than the last hit's travel time.

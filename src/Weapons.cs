@@ -46,16 +46,16 @@ public class Weapons : MonoBehaviour
         SoundManager.Instance.PlayEffect(SoundManager.Instance.fireSound);
 
         Ray ray = new Ray(transform.position, direction);
-        RaycastHit radiusInfo;
+        RaycastHit hit;
         float lifetime = bulletLife;
 
-        if (Physics.Raycast(ray, out radiusInfo, 100f))
+        if (Physics.Raycast(ray, out hit, 100f))
         {
-            IDamageable health = radiusInfo.collider.GetComponentInParent<IDamageable>();
+            IDamageable health = hit.collider.GetComponentInParent<IDamageable>();
 
             float shootSpeed = shootEffect.main.startSpeed.constant;
 
-            float hitDistance = (radiusInfo.point - transform.position).magnitude;
+            float hitDistance = (hit.point - transform.position).magnitude;
             // Sets particle life so tracers end at the hit, e.g. 30 m at 60 m/s gives 0.5 s; a
             // miss keeps bulletLife.
             lifetime = hitDistance / shootSpeed;
