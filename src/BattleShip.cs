@@ -156,8 +156,7 @@ public class BattleShip : MonoBehaviour, IKillable
             {
                 // All cannons share the camera's forward direction; the scale by 100 has no effect
                 // on LookRotation.
-                Quaternion targetRot =  Quaternion.LookRotation(CameraManager.singleton.transform.forward * 100);    // rotation to look where player is aiming
-                cannons[i].transform.rotation = targetRot;
+                cannons[i].transform.rotation = Quaternion.LookRotation(CameraManager.singleton.transform.forward * 100);    // rotation to look where player is aiming
             }
         }
 
@@ -169,7 +168,7 @@ public class BattleShip : MonoBehaviour, IKillable
         timer += Time.deltaTime;
         // The timer keeps growing while not aiming, so the first shot after aiming starts is
         // immediately allowed.
-        canFire = (timer >= timeBetweenAttacks) ? true : false;
+        canFire = timer >= timeBetweenAttacks;
         if ((!canFire) || (!input.aiming))
             return;
 
@@ -215,7 +214,7 @@ public class BattleShip : MonoBehaviour, IKillable
         // Same cooldown as the player path, but the target comes from the caller instead of a
         // screen ray.
         timer += Time.deltaTime;
-        canFire = (timer >= timeBetweenAttacks) ? true : false;
+        canFire = timer >= timeBetweenAttacks;
         if ((!canFire) || (!input.aiming))
             return;
 
@@ -317,9 +316,7 @@ public class BattleShip : MonoBehaviour, IKillable
         var maxPitch = 2f;
 
         // Maps vertical input -1..1 to pitch 0..2; full reverse gives pitch 0.
-        var pith = 1f + input.vertical * (maxPitch - 1f) / (1f - 0f);
-
-        shipAudio.pitch = pith;
+        shipAudio.pitch = 1f + input.vertical * (maxPitch - 1f);
 
     }
 

@@ -53,8 +53,8 @@ public class Cannon : MonoBehaviour {
             targetPosition += Random.insideUnitSphere * aimThreshold;  // To insure good accuracy when we firing in the air
             targetPosition.y = 0;
 
-            GameObject flash = Instantiate(muzzleFlash, muzzlePoint.position, transform.rotation) as GameObject;
-            Rigidbody cannonBall = Instantiate(cannonProjectile, muzzlePoint.position + muzzlePoint.forward, Quaternion.identity) as Rigidbody;
+            Instantiate(muzzleFlash, muzzlePoint.position, transform.rotation);
+            Rigidbody cannonBall = Instantiate(cannonProjectile, muzzlePoint.position + muzzlePoint.forward, Quaternion.identity);
             cannonBall.velocity = Vector3.zero;
 
 

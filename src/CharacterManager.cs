@@ -27,7 +27,7 @@ public class CharacterManager : MonoBehaviour
     {
         transformTimer += Time.deltaTime;
         // canTransform becomes true 3 seconds after start; nothing here resets the timer.
-        canTransform = transformTimer >= 3 ? true : false;
+        canTransform = transformTimer >= 3;
     }
 
 

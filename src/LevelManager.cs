@@ -285,11 +285,11 @@ public class LevelManager : MonoBehaviour {
     private void ShowAds(int sequence)
     {
         // The analytics event is logged even when ads are removed.
-        GameAnalytics.NewProgressionEvent(GAProgressionStatus.Undefined,"GamePlay", "Interstitial", (int)sequence);
+        GameAnalytics.NewProgressionEvent(GAProgressionStatus.Undefined,"GamePlay", "Interstitial", sequence);
 
         if (Preferences.Instance.RemoveAds == 0)
         {
-            ConsoliAds.Instance.ShowInterstitial((int)sequence);
+            ConsoliAds.Instance.ShowInterstitial(sequence);
         }
     }
 

@@ -28,8 +28,6 @@ public class Missile : MonoBehaviour
 
     void OnTriggerEnter(Collider other)
     {
-        int otherLayer = other.gameObject.layer;
-
         if (other.tag == "Enemy")
         {
             print("Damage is taken 1");

@@ -19,7 +19,7 @@ namespace ValraTix
 				Vector3 clickPos = new Vector3(Input.mousePosition.x, Input.mousePosition.y, distance); 
 				Vector3 mousePos = Camera.main.ScreenToWorldPoint(clickPos); 
 
-				Rigidbody BulletInstance = Instantiate(bullet, transform.position, Quaternion.identity) as Rigidbody; 
+				Rigidbody BulletInstance = Instantiate(bullet, transform.position, Quaternion.identity); 
 				BulletInstance.transform.LookAt(mousePos); 
 
 				// Default force mode, so the effect of speed depends on the bullet's mass.
