@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Jobs 25-28, 30, 31, 36: the player's forms through the GamePlay scene as example/ builds it, then their rules.
+// The player's forms through the GamePlay scene as example/ builds it, then their rules.
 // The training's enemy ship is taken away, so that only the player fires.
 public class ControllerTests
 {

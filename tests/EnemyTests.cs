@@ -7,7 +7,7 @@ using ValraTix;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// Jobs 29, 32-34, 37, 38: enemy ships, the missile, soldiers and helicopter, the chase car, the force shield and
+// Enemy ships, the missile, soldiers and helicopter, the chase car, the force shield and
 // the spot light, through the play scene as example/ builds it (Level2 at sea, Level3 on land); then their rules.
 public class EnemyTests : IDisposable
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Jobs 14-24: the level flow, the training and the transformer, through the GamePlay scene as example/ builds it.
+// The level flow, the training and the transformer, through the GamePlay scene as example/ builds it.
 public class LevelTests
 {
     /// <summary>Plays the GamePlay scene at a level, as LevelSelect's Play does.</summary>

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using VoxelBusters.NativePlugins;
 using Xunit;
 
-// Jobs 1-13: the menus, garage and level select, through the scenes as example/ builds them.
+// The menus, garage and level select, through the scenes as example/ builds them.
 public class MenuTests : IDisposable
 {
     readonly List<string> log = new List<string>();
