@@ -14,7 +14,7 @@ public class GunScript : MonoBehaviour
     /// </summary>
     float NextTimeToFire = 0.5f;
 
-    Vector3 fwd;
+    Vector3 toPlayer;
 
     public ParticleSystem MuzzleFlash;
 
@@ -33,7 +33,7 @@ public class GunScript : MonoBehaviour
 
     public void Shoot()
     {
-        fwd = AllRef.instance.PlayerMain.transform.position - MuzzleFlash.transform.position;
+        toPlayer = AllRef.instance.PlayerMain.transform.position - MuzzleFlash.transform.position;
 
         if (Time.time > NextTimeToFire)
         {
@@ -49,7 +49,7 @@ public class GunScript : MonoBehaviour
             RaycastHit Hit;
             // The ray starts one unit above the muzzle but uses the direction from the muzzle
             // itself to the player.
-            if (Physics.Raycast(MuzzleFlash.transform.position + Vector3.up, fwd, out Hit, Range))
+            if (Physics.Raycast(MuzzleFlash.transform.position + Vector3.up, toPlayer, out Hit, Range))
             {
 
                 if (AllRef.instance.PlayerMain != null)

@@ -37,13 +37,13 @@ public class Missile : MonoBehaviour
             EffectsManager.Instance.PlayEffect(ref EffectsManager.Instance.explosionEffect,transform.position);
             SoundManager.Instance.PlayEffect(SoundManager.Instance.blast);
 
-            IDamageable enm = other.GetComponentInParent<IDamageable>();
-            if (enm != null)
+            IDamageable enemy = other.GetComponentInParent<IDamageable>();
+            if (enemy != null)
             {
-                enm.TakeDamage(100);
+                enemy.TakeDamage(100);
                 AllRef.instance.EnemyHealthSlider.gameObject.SetActive(true);
-                AllRef.instance.EnemyHealthSlider.maxValue = enm.StartingHealth;
-                AllRef.instance.EnemyHealthSlider.value = enm.CurrentHealth;
+                AllRef.instance.EnemyHealthSlider.maxValue = enemy.StartingHealth;
+                AllRef.instance.EnemyHealthSlider.value = enemy.CurrentHealth;
                 print("Damage is taken 2");
             }
             Destroy(this.gameObject);
@@ -67,10 +67,10 @@ public class Missile : MonoBehaviour
 
         for (int i = 0; i < targetCols.Length; i++)
         {
-            IDamageable enm = targetCols[i].GetComponentInParent<IDamageable>();
-            if (enm != null)
+            IDamageable target = targetCols[i].GetComponentInParent<IDamageable>();
+            if (target != null)
             {
-                enm.TakeDamage(10);
+                target.TakeDamage(10);
                 print("Damage is taken");
             }
         }
