@@ -9,7 +9,7 @@ public class BattleShip : MonoBehaviour, IKillable
     public enum ShipType
     { Ally, Enemy}
 
-    #region Scripts Referneces
+    #region Scripts References
 
     [Header("Script References")]
     private FLoatObjectScript floatObject;
@@ -49,7 +49,7 @@ public class BattleShip : MonoBehaviour, IKillable
     #endregion
 
 
-    #region BuitIn Methods
+    #region BuiltIn Methods
 
     private void Awake()
     {

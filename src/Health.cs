@@ -53,7 +53,7 @@ public class Health : MonoBehaviour, IDamageable
 
     #endregion
 
-    #region BuiltIn Mehods
+    #region BuiltIn Methods
 
     void Start()
     {
